@@ -1,0 +1,123 @@
+namespace Mahjong.Model
+{
+    /// <summary>
+    /// Fixed catalogue of life options. The snapshot is just the stored string, defaulting to
+    /// "lifes" until Recovery runs.
+    /// </summary>
+    public class LifesCollection : IModelData
+    {
+        public int Length
+        {
+            get { return coins.Length; }
+        }
+
+        public Life this[int index]
+        {
+            get { return coins[index]; }
+            private set { coins[index] = value; }
+        }
+
+        public Life this[string key]
+        {
+            get
+            {
+                int index = FindItemByName(key);
+                if (index < 0) return null;
+                return coins[index];
+            }
+        }
+
+        public int SelectIndex
+        { get { return selectIndex; } set { selectIndex = value; } }
+
+        public Life Select { get { return coins[selectIndex]; } }
+
+        int selectIndex;
+
+        public void Recovery(string base64string)
+        {
+            // Accepted once only; later calls are ignored.
+            if (lifesInit == false)
+            {
+                recovery = base64string;
+                lifesInit = true;
+            }
+        }
+
+        public string Snapshot()
+        {
+            return recovery;
+        }
+
+        public Life GetCoin(int coinID)
+        {
+            for (int i = 0; i < coins.Length; i++)
+            {
+                if (coins[i].id == coinID)
+                    return coins[i];
+            }
+            return null;
+        }
+
+        public int FindCoinByValue(int value)
+        {
+            for (int i = 0; i < coins.Length; i++)
+            {
+                if (coins[i].priceValue == value)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Matches on priceCount, not on key; returns the first match or -1.
+        /// </summary>
+        public int FindCoinByKey(int key)
+        {
+            for (int i = 0; i < coins.Length; i++)
+            {
+                if (coins[i].priceCount == key)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Matches on codeName, returning the first match or -1.
+        /// </summary>
+        public int FindItemByName(string key)
+        {
+            for (int i = 0; i < coins.Length; i++)
+            {
+                if (coins[i].codeName == key)
+                    return i;
+            }
+            return -1;
+        }
+
+        #region Construct
+        public const string KeyForSave = "snapshot_for_boosters";
+        public const bool SecureDate = true;
+        //base data coin
+        Life[] coins = new Life[]
+        {
+
+            new Life(0 ,     null                          , "recoveryLifes"   ,LifeType.Recovery  , 1 , 5     ),
+            new Life(1 ,     "YOUR_ADD_LIFE_PRODUCT_ID"    , "addMaxLifes"     ,LifeType.AddMax    , 1 , 1     ),
+            new Life(2 ,     null                          , "InfinityDay"     ,LifeType.Infinity  , 1 , 100   ),
+            new Life(3 ,     null                          , "InfinityWeek"    ,LifeType.Infinity  , 7 , 500   ),
+            new Life(4 ,     null                          , "InfinityMonth"   ,LifeType.Infinity  , 30, 1000  ),
+        };
+
+        public LifesCollection()
+        {
+            recovery = "lifes";
+        }
+
+        bool lifesInit;
+        string recovery;
+
+
+        #endregion
+    }
+}

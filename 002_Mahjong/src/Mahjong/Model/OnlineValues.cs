@@ -1,0 +1,7 @@
+namespace Mahjong.Model
+{
+    public class OnlineValues
+    {
+        public global::RoomData Room;
+    }
+}

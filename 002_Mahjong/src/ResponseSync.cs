@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using Mahjong.UI.Screens;
+using Mahjong.Settings;
+using Mahjong.Model;
+
+public class ResponseSync {
+    private DateTime timeReceipt;
+    public static ResponseSync Last;
+
+    public ResponseSync() {
+    }
+
+    public static ResponseSync Deserialize(Dictionary<string, object> dict) {
+        ResponseSync response = new ResponseSync();
+
+        return Last = response;
+    }
+}

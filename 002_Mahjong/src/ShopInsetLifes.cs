@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using Mahjong.Model;
+using UnityEngine;
+
+/// <summary>
+/// Жизни
+/// </summary>
+public class ShopInsetLifes : ShopInsetBase
+{
+    public List<ShopLifeViewItem> activeItems;
+
+    public override event Action<int> OnItemClick;
+
+    /// <summary>
+    /// Removes surplus items before filling, then creates missing ones per life type.
+    /// </summary>
+    public void SetAll(LifesCollection collection)
+    {
+        bool refreshCanvases = false;
+        while (activeItems.Count > collection.Length)
+        {// удаление лишних элементов
+            activeItems[0].OnClick -= HandleButtonGetClick;
+            activeItems.RemoveAt(0);
+            refreshCanvases = true;
+        }
+
+        if (refreshCanvases)
+        {// обновим коллекции элементов в UI
+            SendMessage("RefreshCanvases");
+        }
+
+        for (int i = 0; i < collection.Length; i++)
+        {
+            if (activeItems.Count <= i)
+            {
+                // The clone template is chosen by life type, so each type in the collection needs
+                // an existing item of that type.
+                activeItems.Add(CreateItem(collection[i].lifeType));
+            }
+            activeItems[i].Set(collection[i]);
+        }
+    }
+
+    public void SetTotem(Life findTotem)
+    {
+        int index = FindTotem(findTotem.id);
+
+        if (index > -1)
+        {
+            activeItems[index].Set(findTotem);
+        }
+    }
+
+    private void Start()
+    {
+        for (int i = 0; i < activeItems.Count; i++)
+        {
+            activeItems[i].OnClick += HandleButtonGetClick;
+        }
+    }
+
+    int FindTotem(int id)
+    {
+        for (int i = 0; i < activeItems.Count; i++)
+        {
+            if (activeItems[i].Id == id)
+            {
+                return i;
+            }
+        }
+
+        return -1;
+    }
+
+    /// <summary>
+    /// Clones an existing item of the same life type.
+    /// </summary>
+    private ShopLifeViewItem CreateItem(LifeType lifeType)
+    {
+        if (activeItems.Count == 0) return null;
+
+        ShopLifeViewItem scr = null;
+
+        foreach (var item in activeItems)
+        {
+            if (item.lifeType == lifeType)
+            {
+                scr = item;
+                break;
+            }
+        }
+
+        // When no item of the type exists the template stays null and the clone call fails.
+        var obj = Instantiate(scr);
+        obj.transform.SetParent(scr.transform.parent);
+        obj.transform.localScale = Vector3.one;
+        obj.OnClick += HandleButtonGetClick;
+        return obj;
+    }
+
+    private void HandleButtonGetClick(ShopViewItem item)
+    {
+        if (OnItemClick != null)
+            OnItemClick(item.Id);
+    }
+}
