@@ -1,0 +1,1 @@
+namespace MiniJSON { public class Placeholder {} }
