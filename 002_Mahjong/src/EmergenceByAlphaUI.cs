@@ -92,6 +92,10 @@ public class EmergenceByAlphaUI : MonoBehaviour
         state = MinStateValue;
         CanvasesSetColor(state);
         }
+    public void RefreshCanvases()
+        {
+        canvases = GetComponentsInChildren<CanvasRenderer>();
+        }
     void Awake()
         {
         canvases = GetComponentsInChildren<CanvasRenderer>();

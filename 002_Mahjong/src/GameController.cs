@@ -237,12 +237,6 @@ public class GameController : MonoBehaviour
                             Interpreter.Play(pair.TileA, pair.TileB);
                         }
                     }
-                    // Power running out returns to normal play. A later Won or TileNotFound result
-                    // can still override this with a second transition in the same call.
-                    if (SingleManager.PlayData.AutorunPower <= 0)
-                    {
-                        ChangeState(GamePlay.Name);
-                    }
                     if ((result & PlayResult.Won) > 0)
                     {
                         PlayeResultWon();
@@ -250,6 +244,11 @@ public class GameController : MonoBehaviour
                     else if ((result & PlayResult.TileNotFound) > 0)
                     {
                         ChangeState(GameNoMoves.Name);
+                    }
+                    // Power running out returns to normal play, once a won or stuck board is ruled out.
+                    else if (SingleManager.PlayData.AutorunPower <= 0)
+                    {
+                        ChangeState(GamePlay.Name);
                     }
                 }
                 else
@@ -705,6 +704,7 @@ public class GameController : MonoBehaviour
                 // and bounce straight back here.
                 SingleManager.PlayData.PlayResult = PlayResult.ValidMove;
                 Dashboard.Undo();
+                if (IsOnline) Interpreter.Undo(pair);
                 Field.Backlight = Model.Values.Backlight;
                 ChangeState(GamePlay.Name);
             }

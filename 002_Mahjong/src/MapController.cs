@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Mahjong.Model;
-using Mahjong.Settings;
+using static Mahjong.Settings;
 using UnityEngine;
 using World;
 using UnityEngine.Purchasing;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mahjong.UI.Screens;
-using Mahjong.Settings;
 using Mahjong.Model;
 
 public class ResponseSync {

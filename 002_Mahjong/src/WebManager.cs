@@ -7,7 +7,7 @@ using MiniJSON;
 public class WebManager : MonoBehaviour {
 	public static WebManager instance = null;
 	public static uint id;
-	private string host = "http://game-backend.example:10490";
+	private string host { get { return PlayerPrefs.GetString("server_web", "http://game-backend.example:10490"); } }
 
 	public WebManager() {
 	}

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Mahjong.Settings;
 
 public class WorldDashboard : MonoBehaviour
 {

@@ -47,7 +47,7 @@ namespace CustomServer {
         private PhotonStateConnect statePhoton;
 
         public PhotonStateConnect State { get { return statePhoton; } }
-        public string Address { get { return address ?? (address = HostSocket + ':' + PortSocket); } }
+        public string Address { get { return address ?? (address = PlayerPrefs.GetString("server_game", HostSocket + ':' + PortSocket)); } }
         public string NameServer { get { return nameServer; } }
 
         public int MyIndex { get { return myIndex; } set { myIndex = value; } }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Random = System.Random;
+using Tools = UtilsLibrary.Tools;
 
 namespace Mahjong.Model
 {
@@ -205,7 +206,7 @@ namespace Mahjong.Model
         {
             var test = BitConverter.ToInt32(bytes, ptr);
             BestTime = test >> 16;
-            maskStars = (test >> 11) & 0x0000ffff;
+            maskStars = (test >> 11) & 0x1f;
             countPresent = (test >> 1) & 0x3ff;
             isAvailable = (test & 1) > 0;
 

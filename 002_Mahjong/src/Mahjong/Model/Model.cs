@@ -158,13 +158,11 @@ namespace Mahjong.Model
             int start = 0;
 
             int[] paramsValue = Internal_ArrayByteToInt32(bytes, start);
-            // The +1 on read pairs with no change on write, so each round trip raises these values
-            // by one.
-            Values.Coins = paramsValue[0] + 1;
-            Values.Score = paramsValue[1] + 1;
-            Values.XP = paramsValue[2] + 1;
-            Values.Lives = paramsValue[3] + 1;
-            Values.SyncId = paramsValue[4] + 1;
+            Values.Coins = paramsValue[0];
+            Values.Score = paramsValue[1];
+            Values.XP = paramsValue[2];
+            Values.Lives = paramsValue[3];
+            Values.SyncId = paramsValue[4];
             Games.OpenUpTo(paramsValue[5], paramsValue[6]);
             start += paramsValue.Length * sizeof(int) + 1;
 

@@ -1,0 +1,10 @@
+using System;
+
+public interface IAdComponent
+{
+    bool IsLoaded { get; }
+    event Action OnFail;
+    event Action OnLoaded;
+    void Load();
+    void Show();
+}

@@ -1,0 +1,9 @@
+namespace Mahjong.Model
+{
+    public enum LifeType
+    {
+        Recovery,
+        AddMax,
+        Infinity
+    }
+}

@@ -1,1 +1,0 @@
-namespace MiniJSON { public class Placeholder {} }
