@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Mahjong.Model;
 using UnityEngine;
@@ -8,26 +7,18 @@ using Xunit;
 using ModelState = Mahjong.Model.Model;
 
 [Collection("Engine")]
-public class ModelSaveTests : IDisposable
+public class ModelSaveTests
 {
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
-
     public ModelSaveTests()
     {
-        EngineHost.Reset();
-        Start();
-    }
-
-    public void Dispose()
-    {
-        File.Delete(prefs);
+        TestEngine.Fresh();
+        ModelState.SceneAwake();
     }
 
     // A new start of the program: the PlayerPrefs file read again and the model loaded anew.
     void Start()
     {
-        EngineHost.UsePlayerPrefs(prefs);
-        typeof(ModelState).GetField("init", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        TestEngine.Restart();
         ModelState.SceneAwake();
     }
 
@@ -50,7 +41,7 @@ public class ModelSaveTests : IDisposable
         ModelState.Games.LastMap.Open();
         ModelState.Games.OpenNext();
         ModelState.Totems["Hint"].Add(3);
-        ModelState.Boosters["TimeTile"].Add(4);
+        ModelState.Boosters["TileTime"].Add(4);
 
         Reload();
 
@@ -66,7 +57,7 @@ public class ModelSaveTests : IDisposable
         Assert.Equal(1, ModelState.Games.LastLevel.Id);
         Assert.True(ModelState.Games.LastLevel.IsAvailable);
         Assert.Equal(8, ModelState.Totems["Hint"].Count);
-        Assert.Equal(4, ModelState.Boosters["TimeTile"].Count);
+        Assert.Equal(4, ModelState.Boosters["TileTime"].Count);
     }
 
     [Fact]
@@ -147,7 +138,7 @@ public class ModelSaveTests : IDisposable
             var item = ModelState.Reward[map];
             var columns = new Dictionary<string, int[,]> {
                 { "Undo", item.undo }, { "Hint", item.hint }, { "Scramble", item.scramble }, { "Auto", item.auto },
-                { "GoldTile", item.goldTiles }, { "TimeTile", item.timeTiles }, { "FactorScore", item.factorScore }, { "FactorXP", item.factorXP } };
+                { "TileGold", item.goldTiles }, { "TileTime", item.timeTiles }, { "FactorScore", item.factorScore }, { "FactorXP", item.factorXP } };
             for (int stars = 0; stars <= 3; stars++)
             {
                 var prize = new RewardData(ModelState.Games[map][1], stars, false);

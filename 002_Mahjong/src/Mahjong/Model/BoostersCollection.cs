@@ -13,8 +13,8 @@ namespace Mahjong.Model
 
         private Booster[] boosters = new Booster[]{
         new Booster(0, "Empty", BoosterType.Empty, enable: true),
-        new Booster(1, "GoldTile", BoosterType.TileGold, priceList: new PriceList() { { 1, 5 }, { 5, 20 }, { 10, 35 } }, enable: true),
-        new Booster(2, "TimeTile", BoosterType.TileTime, priceList: new PriceList() { { 1, 5 }, { 5, 20 }, { 10, 35 } }, enable: true),
+        new Booster(1, "TileGold", BoosterType.TileGold, priceList: new PriceList() { { 1, 5 }, { 5, 20 }, { 10, 35 } }, enable: true),
+        new Booster(2, "TileTime", BoosterType.TileTime, priceList: new PriceList() { { 1, 5 }, { 5, 20 }, { 10, 35 } }, enable: true),
         new Booster(3, "FactorScore", BoosterType.FactorScore, priceList: new PriceList() { { 1, 5 }, { 5, 20 }, { 10, 35 } }, enable: true),
         new Booster(4, "FactorXP", BoosterType.FactorXP, priceList: new PriceList() { { 1, 5 }, { 5, 20 }, { 10, 35 } }, enable: true)
     };

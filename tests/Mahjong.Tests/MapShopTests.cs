@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Mahjong.Model;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ModelState = Mahjong.Model.Model;
+
+/// <summary>Builds a screen's references as its scene would: every empty serialized reference of
+/// the game's components (and of the components it makes) gets a child object of its own; panels
+/// that wait for a fade get the fade component. Array sizes are the scene's where the code needs
+/// them (10 maps of 12 levels, 6 presents, 5 boosters, 3 stars and high scores, 3 shop items).</summary>
+public static class UiBuilder
+{
+    static readonly Dictionary<string, int> sizes = new Dictionary<string, int>
+    {
+        ["maps"] = 10, ["levels"] = 12, ["items"] = 6, ["boosters"] = 5, ["imageStars"] = 3,
+        ["imageAvatars"] = 3, ["meshNames"] = 3, ["meshTimes"] = 3, ["activeItems"] = 3,
+    };
+
+    static bool Fillable(Type t)
+    {
+        return t == typeof(GameObject) || t == typeof(Sprite) || t == typeof(Canvas) || typeof(Transform).IsAssignableFrom(t)
+            || t.Namespace == "UnityEngine.UI" || typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly == typeof(MapController).Assembly;
+    }
+
+    public static T Child<T>(GameObject parent) where T : Component { return (T)Make(typeof(T), parent, typeof(T).Name, false); }
+
+    static object Make(Type t, GameObject parent, string name, bool fill = true)
+    {
+        if (t == typeof(Sprite)) return new Sprite { name = name };
+        var go = new GameObject(name, t == typeof(RectTransform) ? new[] { t } : new Type[0]);
+        go.transform.SetParent(parent.transform);
+        if (t == typeof(GameObject)) return go;
+        if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
+        var c = go.AddComponent(t);
+        if (t.GetMethod("EmergenceShowEnd", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null)
+            go.AddComponent<EmergenceByAlphaUI>();
+        if (fill) Fill(c);
+        return c;
+    }
+
+    public static void Fill(Component c)
+    {
+        for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(c) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                var ft = f.FieldType;
+                var element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                if (element != null && Fillable(element))
+                {
+                    var n = sizes.TryGetValue(f.Name, out var s) ? s : ft.IsArray ? 0 : 1;
+                    var items = Array.CreateInstance(element, n);
+                    for (int i = 0; i < n; i++) items.SetValue(Make(element, c.gameObject, f.Name + i), i);
+                    f.SetValue(c, ft.IsArray ? items : Activator.CreateInstance(ft, items));
+                }
+                else if (element == null && Fillable(ft))
+                    f.SetValue(c, Make(ft, c.gameObject, f.Name));
+            }
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) EngineHost.Frame();
+    }
+}
+
+// The world map (MapController and World*) and its shop (MapController.Shop and Shop*), each job
+// through the controller's own handlers.
+[Collection("Engine")]
+public class MapShopTests
+{
+    public MapShopTests()
+    {
+        TestEngine.Fresh();
+        ModelState.SceneAwake();
+    }
+
+    // The map scene: the controller with its panels, the world of 10 maps of 12 levels (map 0 in
+    // view of the scroll), the sound and the tile sets; no backend (the init request fails).
+    static MapController Map()
+    {
+        PlayerPrefs.SetString("server_web", "http://127.0.0.1:9");
+        new GameObject("Sound", typeof(SoundController));
+        SceneBuilder.RegisterPrefabs();
+        var root = new GameObject("Maps");
+        root.SetActive(false);
+        var map = root.AddComponent<MapController>();
+        UiBuilder.Fill(map);
+        var world = map.worldComponent;
+        for (int i = 0; i < 10; i++)
+        {
+            world.maps[i].idMap = i;
+            world.maps[i].transform.position = new Vector3(0, 2 * i, 0);
+            for (int j = 0; j < 12; j++)
+            {
+                world.maps[i].levels[j].idMap = i;
+                world.maps[i].levels[j].idLevel = j;
+            }
+        }
+        world.positionUp.position = new Vector3(0, 1, 0);
+        world.positionDown.position = new Vector3(0, -1, 0);
+        var scroll = UiBuilder.Child<WorldScrollController>(root);
+        scroll.world = world;
+        scroll.maps = world.maps;
+        UiBuilder.Fill(scroll);
+        map.storeComponent.insetLifes.activeItems[1].lifeType = LifeType.AddMax;
+        map.storeComponent.insetLifes.activeItems[2].lifeType = LifeType.Infinity;
+        root.SetActive(true);
+        UiBuilder.Frames(60);
+        return map;
+    }
+
+    static int LitStars(WorldLevel level)
+    {
+        return level.imageStars.Count(star => star.sprite == level.spriteStarEnable);
+    }
+
+    [Fact]
+    public void MapShowsTheSavedStarsAndDoors()
+    {
+        ModelState.Games[0][0].Stars = 3;
+        ModelState.Games.OpenNext();
+        ModelState.Games[0][1].Stars = 2;
+        ModelState.Games.OpenNext();
+        ModelState.Games[1].MapBuy = true;
+        ModelState.SceneDestroy();
+        TestEngine.Restart();
+
+        var map = Map();
+
+        Assert.Equal("5", map.dashboardComponent.textStars.text);
+        var levels = map.worldComponent.maps[0].levels;
+        Assert.Equal(new[] { 3, 2, 0 }, levels.Take(3).Select(LitStars));
+        Assert.True(levels[2].button.interactable);
+        Assert.False(levels[3].button.interactable);
+        var maps = map.worldComponent.maps;
+        Assert.True(maps[0].CloseDoor);
+        Assert.Equal("5 / 26", maps[0].messagePass.Text);
+        Assert.False(maps[1].CloseDoor);
+        Assert.True(maps[2].CloseDoor);
+        Assert.Equal("0 / 28", maps[2].messagePass.Text);
+    }
+
+    [Fact]
+    public void LevelClickOpensTheInfoWithBoostersAndPlaySpendsALife()
+    {
+        var map = Map();
+        ModelState.Boosters["TileGold"].Add(2);
+
+        map.worldComponent.maps[0].levels[0].OnClick();
+        UiBuilder.Frames(60);
+        Assert.True(map.levelInfoComponent.GetComponentInChildren<Canvas>().enabled);
+        Assert.Equal("2", map.boostersComponent.boosters[1].textCount.text);
+        map.boostersComponent.BoosterClick(1);
+        Assert.Equal(BoosterType.TileGold, ModelState.Boosters.Select.boosterType);
+
+        map.levelInfoComponent.OnButtonClick("play");
+        UiBuilder.Frames(60);
+        Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        Assert.Equal(4, ModelState.Values.Lives);
+        Assert.Equal(1, ModelState.Boosters["TileGold"].Count);
+        Assert.Same(ModelState.Games[0][0], ModelState.Games.CurrentLevel);
+    }
+
+    [Fact]
+    public void LevelClickWithoutLivesShowsTheNoLivesMessage()
+    {
+        var map = Map();
+        ModelState.Values.Lives = 0;
+
+        map.worldComponent.maps[0].levels[0].OnClick();
+        UiBuilder.Frames(60);
+
+        Assert.Equal(TextManager.GetString("NotLifes"), map.worldMessage.Message);
+        Assert.True(map.worldMessage.canvas.enabled);
+        Assert.Null(ModelState.Games.CurrentLevel);
+    }
+
+    [Fact]
+    public void LevelAndMapOpenedByTheLastGameShowTheirMessages()
+    {
+        ModelState.Games.OpenNext();
+        var map = Map();
+        Assert.Equal(string.Format(TextManager.GetString("UnlockedLevel"), 2), map.worldMessage.Message);
+        Assert.False(ModelState.Games.IsOpenLevel);
+
+        ModelState.Games.LastMap.MapBuy = true;
+        ModelState.Games.LastMap.IndexLastLevel = 11;
+        ModelState.Games.OpenNext();
+        map.worldMessage.button.onClick.Invoke();
+        UiBuilder.Frames(120);
+        Assert.Equal(string.Format(TextManager.GetString("UnlockedMap"), ModelState.Games[1].Name), map.worldMessage.Message);
+        Assert.False(ModelState.Games.IsOpenMap);
+    }
+
+    [Fact]
+    public void LivesComeBackOneEveryTwentyMinutesAndTheLastFillsTheDashboard()
+    {
+        ModelState.Values.Lives = 3;
+        ModelState.Values.TimeLastGame = DateTime.Now.AddMinutes(-21).ToBinary();
+        var map = Map();
+        Assert.Equal(4, ModelState.Values.Lives);
+        Assert.Equal("4", map.dashboardComponent.textLife.text);
+        Assert.InRange((DateTime.Now - DateTime.FromBinary(ModelState.Values.TimeLastGame)).TotalSeconds, 55, 70);
+
+        var step = EngineHost.FrameStep;
+        EngineHost.FrameStep = 10;
+        try { UiBuilder.Frames(120); }
+        finally { EngineHost.FrameStep = step; }
+
+        Assert.Equal(5, ModelState.Values.Lives);
+        Assert.Equal("5", map.dashboardComponent.textLife.text);
+        Assert.Equal(0, ModelState.Values.TimeLastGame);
+    }
+
+    [Fact]
+    public void CollectingAMapsPresentsPaysItsPrize()
+    {
+        for (int i = 0; i < 12; i += 2) ModelState.Games[0][i].CountPresent = 1;
+        var map = Map();
+
+        map.OnClickButton("prize_store");
+        UiBuilder.Frames(60);
+        Assert.True(map.presentComponent.buttonCollect.gameObject.activeSelf);
+        map.presentComponent.CollectClick();
+
+        Assert.Equal(250 + ModelState.Games[0].PrizeCollect, ModelState.Values.Coins);
+        Assert.Equal((250 + ModelState.Games[0].PrizeCollect).ToString(), map.dashboardComponent.textCoins.text);
+        Assert.False(map.presentComponent.buttonCollect.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ChoosingAnOpenTileSetStoresIt()
+    {
+        for (int i = 1; i < 12; i += 2) ModelState.Games[0][i].CountPresent = 1;
+        var map = Map();
+
+        map.OnClickButton("tiles");
+        UiBuilder.Frames(60);
+        Assert.True(map.tilesComponent.buttonSelect.gameObject.activeSelf);
+        map.tilesComponent.ButtonClick("select");
+
+        Assert.Equal(0, Mahjong.Settings.View.TilesCollection);
+    }
+
+    [Fact]
+    public void ShopSellsTotemsAndBoostersForCoins()
+    {
+        var map = Map();
+        var store = map.storeComponent;
+
+        map.OnClickButton("totem_store");
+        UiBuilder.Frames(60);
+        store.insetTotems.activeItems[0].ButtonGetClick();
+        UiBuilder.Frames(60);
+        store.selectBox.selectTotem.items[1].ButtonGetClick();
+        Assert.Equal(5 + 7, ModelState.Totems["Undo"].Count);
+        Assert.Equal(250 - 14, ModelState.Values.Coins);
+
+        store.ButtonClick("boosters");
+        UiBuilder.Frames(60);
+        store.insetBoosters.activeItems[0].ButtonGetClick();
+        UiBuilder.Frames(60);
+        store.selectBox.selectBooster.items[1].ButtonGetClick();
+        Assert.Equal(5, ModelState.Boosters["TileGold"].Count);
+        Assert.Equal(250 - 14 - 20, ModelState.Values.Coins);
+        Assert.Equal(ModelState.Values.Coins.ToString("### ### ##0"), store.TextCoins);
+    }
+
+    [Fact]
+    public void ShopSellsLifeRecoveryAndInfinityForCoinsAndTellsWhenCoinsLack()
+    {
+        var map = Map();
+        var store = map.storeComponent;
+        ModelState.Values.Lives = 2;
+        ModelState.Values.TimeLastGame = DateTime.Now.ToBinary();
+
+        map.dashboardComponent.OnButtonAddClick("lifes");
+        UiBuilder.Frames(60);
+        var items = store.insetLifes.activeItems;
+        items[0].ButtonGetClick();
+        Assert.Equal(5, ModelState.Values.Lives);
+        Assert.Equal(0, ModelState.Values.TimeLastGame);
+        Assert.Equal(245, ModelState.Values.Coins);
+
+        items[2].ButtonGetClick();
+        Assert.True(ModelState.Values.IsInfinity);
+        Assert.Equal(145, ModelState.Values.Coins);
+
+        items[3].ButtonGetClick();
+        Assert.Equal(145, ModelState.Values.Coins);
+        Assert.True(store.IsMessageShow);
+        Assert.Equal(TextManager.GetString("notMoney"), store.MessageText);
+    }
+
+    [Fact]
+    public void CoinPackThroughBillingFailsUnpaid()
+    {
+        var map = Map();
+        var store = map.storeComponent;
+
+        map.dashboardComponent.OnButtonAddClick("coins");
+        UiBuilder.Frames(60);
+        store.insetCoins.activeItems[0].ButtonGetClick();
+
+        Assert.Equal(TextManager.GetString("PurchaseFail"), store.MessageText);
+        Assert.True(store.IsMessageShow);
+        Assert.Equal(250, ModelState.Values.Coins);
+    }
+}
