@@ -888,12 +888,16 @@ public class MapController : MonoBehaviour
                 if (Model.Values.Lives < Model.Values.LivesBase)
                 {
                     Model.Values.Lives++;
+                    Dashboard.Lifes = Model.Values.Lives;
 
                     if (Model.Values.Lives < Model.Values.LivesBase)
                     {
                         Model.Values.TimeLastGame = DateTime.Now.ToBinary();
-                        Dashboard.Lifes = Model.Values.Lives;
                         Dashboard.LifesTime(1200f);
+                    }
+                    else
+                    {
+                        Model.Values.TimeLastGame = 0;
                     }
                 }
             }

@@ -199,7 +199,7 @@ namespace Servers
             int count = Directory.GetFiles(Path.Combine(dir, "Levels"), "Level *.txt").Length;
             int level = random.Next(count);
             var points = File.ReadAllLines(Path.Combine(dir, "Levels", "Level " + level + ".txt"))
-                .Where(l => l.Trim().Length > 0).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
+                .Where(l => l.Length > 0 && !l.StartsWith("#") && !l.StartsWith("D")).Select(l => l.Split(' ')).ToList();
             // The game reads each coordinate and each tile count as one char's value.
             string coords = string.Concat(points.SelectMany(xyz => xyz.Select(v => (char)int.Parse(v))));
             string tiles = string.Concat(File.ReadAllLines(Path.Combine(dir, "Tiles", "LevelTiles.txt"))[level]

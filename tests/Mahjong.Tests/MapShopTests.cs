@@ -1,73 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Mahjong.Model;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneBuilder;
 using ModelState = Mahjong.Model.Model;
-
-/// <summary>Builds a screen's references as its scene would: every empty serialized reference of
-/// the game's components (and of the components it makes) gets a child object of its own; panels
-/// that wait for a fade get the fade component. Array sizes are the scene's where the code needs
-/// them (10 maps of 12 levels, 6 presents, 5 boosters, 3 stars and high scores, 3 shop items).</summary>
-public static class UiBuilder
-{
-    static readonly Dictionary<string, int> sizes = new Dictionary<string, int>
-    {
-        ["maps"] = 10, ["levels"] = 12, ["items"] = 6, ["boosters"] = 5, ["imageStars"] = 3,
-        ["imageAvatars"] = 3, ["meshNames"] = 3, ["meshTimes"] = 3, ["activeItems"] = 3,
-    };
-
-    static bool Fillable(Type t)
-    {
-        return t == typeof(GameObject) || t == typeof(Sprite) || t == typeof(Canvas) || typeof(Transform).IsAssignableFrom(t)
-            || t.Namespace == "UnityEngine.UI" || typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly == typeof(MapController).Assembly;
-    }
-
-    public static T Child<T>(GameObject parent) where T : Component { return (T)Make(typeof(T), parent, typeof(T).Name, false); }
-
-    static object Make(Type t, GameObject parent, string name, bool fill = true)
-    {
-        if (t == typeof(Sprite)) return new Sprite { name = name };
-        var go = new GameObject(name, t == typeof(RectTransform) ? new[] { t } : new Type[0]);
-        go.transform.SetParent(parent.transform);
-        if (t == typeof(GameObject)) return go;
-        if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
-        var c = go.AddComponent(t);
-        if (t.GetMethod("EmergenceShowEnd", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) != null)
-            go.AddComponent<EmergenceByAlphaUI>();
-        if (fill) Fill(c);
-        return c;
-    }
-
-    public static void Fill(Component c)
-    {
-        for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.GetValue(c) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                var ft = f.FieldType;
-                var element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-                if (element != null && Fillable(element))
-                {
-                    var n = sizes.TryGetValue(f.Name, out var s) ? s : ft.IsArray ? 0 : 1;
-                    var items = Array.CreateInstance(element, n);
-                    for (int i = 0; i < n; i++) items.SetValue(Make(element, c.gameObject, f.Name + i), i);
-                    f.SetValue(c, ft.IsArray ? items : Activator.CreateInstance(ft, items));
-                }
-                else if (element == null && Fillable(ft))
-                    f.SetValue(c, Make(ft, c.gameObject, f.Name));
-            }
-    }
-
-    public static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++) EngineHost.Frame();
-    }
-}
 
 // The world map (MapController and World*) and its shop (MapController.Shop and Shop*), each job
 // through the controller's own handlers.
@@ -86,11 +26,11 @@ public class MapShopTests
     {
         PlayerPrefs.SetString("server_web", "http://127.0.0.1:9");
         new GameObject("Sound", typeof(SoundController));
-        SceneBuilder.RegisterPrefabs();
+        TileSets();
         var root = new GameObject("Maps");
         root.SetActive(false);
         var map = root.AddComponent<MapController>();
-        UiBuilder.Fill(map);
+        Fill(map);
         var world = map.worldComponent;
         for (int i = 0; i < 10; i++)
         {
@@ -104,14 +44,18 @@ public class MapShopTests
         }
         world.positionUp.position = new Vector3(0, 1, 0);
         world.positionDown.position = new Vector3(0, -1, 0);
-        var scroll = UiBuilder.Child<WorldScrollController>(root);
-        scroll.world = world;
-        scroll.maps = world.maps;
-        UiBuilder.Fill(scroll);
+        var scroll = new GameObject("Scroll");
+        scroll.transform.SetParent(root.transform);
+        var scroller = scroll.AddComponent<WorldScrollController>();
+        scroller.world = world;
+        scroller.maps = world.maps;
+        Fill(scroller);
+        var tabs = map.storeComponent.insetButtons;
+        foreach (var tab in tabs.buttons) (tab.image = tab.gameObject.AddComponent<Image>()).sprite = tabs.spriteMiddleUp;
         map.storeComponent.insetLifes.activeItems[1].lifeType = LifeType.AddMax;
         map.storeComponent.insetLifes.activeItems[2].lifeType = LifeType.Infinity;
         root.SetActive(true);
-        UiBuilder.Frames(60);
+        Frames(60);
         return map;
     }
 
@@ -153,14 +97,14 @@ public class MapShopTests
         ModelState.Boosters["TileGold"].Add(2);
 
         map.worldComponent.maps[0].levels[0].OnClick();
-        UiBuilder.Frames(60);
+        Frames(60);
         Assert.True(map.levelInfoComponent.GetComponentInChildren<Canvas>().enabled);
         Assert.Equal("2", map.boostersComponent.boosters[1].textCount.text);
         map.boostersComponent.BoosterClick(1);
         Assert.Equal(BoosterType.TileGold, ModelState.Boosters.Select.boosterType);
 
         map.levelInfoComponent.OnButtonClick("play");
-        UiBuilder.Frames(60);
+        Frames(60);
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.Equal(4, ModelState.Values.Lives);
         Assert.Equal(1, ModelState.Boosters["TileGold"].Count);
@@ -174,7 +118,7 @@ public class MapShopTests
         ModelState.Values.Lives = 0;
 
         map.worldComponent.maps[0].levels[0].OnClick();
-        UiBuilder.Frames(60);
+        Frames(60);
 
         Assert.Equal(TextManager.GetString("NotLifes"), map.worldMessage.Message);
         Assert.True(map.worldMessage.canvas.enabled);
@@ -193,7 +137,7 @@ public class MapShopTests
         ModelState.Games.LastMap.IndexLastLevel = 11;
         ModelState.Games.OpenNext();
         map.worldMessage.button.onClick.Invoke();
-        UiBuilder.Frames(120);
+        Frames(120);
         Assert.Equal(string.Format(TextManager.GetString("UnlockedMap"), ModelState.Games[1].Name), map.worldMessage.Message);
         Assert.False(ModelState.Games.IsOpenMap);
     }
@@ -210,7 +154,7 @@ public class MapShopTests
 
         var step = EngineHost.FrameStep;
         EngineHost.FrameStep = 10;
-        try { UiBuilder.Frames(120); }
+        try { Frames(120); }
         finally { EngineHost.FrameStep = step; }
 
         Assert.Equal(5, ModelState.Values.Lives);
@@ -225,7 +169,7 @@ public class MapShopTests
         var map = Map();
 
         map.OnClickButton("prize_store");
-        UiBuilder.Frames(60);
+        Frames(60);
         Assert.True(map.presentComponent.buttonCollect.gameObject.activeSelf);
         map.presentComponent.CollectClick();
 
@@ -241,7 +185,7 @@ public class MapShopTests
         var map = Map();
 
         map.OnClickButton("tiles");
-        UiBuilder.Frames(60);
+        Frames(60);
         Assert.True(map.tilesComponent.buttonSelect.gameObject.activeSelf);
         map.tilesComponent.ButtonClick("select");
 
@@ -255,17 +199,17 @@ public class MapShopTests
         var store = map.storeComponent;
 
         map.OnClickButton("totem_store");
-        UiBuilder.Frames(60);
+        Frames(60);
         store.insetTotems.activeItems[0].ButtonGetClick();
-        UiBuilder.Frames(60);
+        Frames(60);
         store.selectBox.selectTotem.items[1].ButtonGetClick();
         Assert.Equal(5 + 7, ModelState.Totems["Undo"].Count);
         Assert.Equal(250 - 14, ModelState.Values.Coins);
 
         store.ButtonClick("boosters");
-        UiBuilder.Frames(60);
+        Frames(60);
         store.insetBoosters.activeItems[0].ButtonGetClick();
-        UiBuilder.Frames(60);
+        Frames(60);
         store.selectBox.selectBooster.items[1].ButtonGetClick();
         Assert.Equal(5, ModelState.Boosters["TileGold"].Count);
         Assert.Equal(250 - 14 - 20, ModelState.Values.Coins);
@@ -281,7 +225,7 @@ public class MapShopTests
         ModelState.Values.TimeLastGame = DateTime.Now.ToBinary();
 
         map.dashboardComponent.OnButtonAddClick("lifes");
-        UiBuilder.Frames(60);
+        Frames(60);
         var items = store.insetLifes.activeItems;
         items[0].ButtonGetClick();
         Assert.Equal(5, ModelState.Values.Lives);
@@ -305,7 +249,7 @@ public class MapShopTests
         var store = map.storeComponent;
 
         map.dashboardComponent.OnButtonAddClick("coins");
-        UiBuilder.Frames(60);
+        Frames(60);
         store.insetCoins.activeItems[0].ButtonGetClick();
 
         Assert.Equal(TextManager.GetString("PurchaseFail"), store.MessageText);

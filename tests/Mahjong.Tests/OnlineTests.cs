@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Mahjong;
+using Servers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ModelState = Mahjong.Model.Model;
+
+// Online play through the game's own code against the stand-in servers, started here on 127.0.0.1
+// and named to the game by the two PlayerPrefs settings.
+[Collection("Engine")]
+public class OnlineTests : IDisposable
+{
+    readonly StringWriter log = new StringWriter();
+    readonly StandIn servers;
+
+    public OnlineTests()
+    {
+        servers = StandIn.Start(0, 0, log);
+        TestEngine.Fresh();
+        PlayerPrefs.SetString("server_game", servers.Game.Address);
+        PlayerPrefs.SetString("server_web", servers.Web.Url);
+        WebManager.instance = null;
+    }
+
+    public void Dispose()
+    {
+        servers.Stop(); File.WriteAllText("/tmp/online.log", log.ToString()); File.WriteAllText("/tmp/online.log", log.ToString());
+        ModelState.Online = null;
+        File.Delete(TestEngine.Prefs);
+    }
+
+    // A second player: the game's own client, searching, then creating or joining the room it is given.
+    class Rival
+    {
+        public readonly CustomServer.Client Client = new CustomServer.Client("rival-device");
+        public readonly List<string> Got = new List<string>();
+        string room, address;
+
+        public Rival()
+        {
+            Client.OnConnected += () => { if (room == null) Client.OpCustom("1|9|5|2|25"); };
+            Client.OnDisconnect += () => { if (room != null) Client.Connect(address, "Game"); };
+            Client.OnDataReceived += data =>
+            {
+                Got.Add(data);
+                var a = data.Split('|');
+                if (a[0] == "1")
+                {
+                    room = a[2];
+                    address = a[3];
+                    Client.OpCustom((a[5] == "1" ? "2|" : "222|") + room + "|-1");
+                }
+                if (a[0] == "57")
+                    Client.OpCustom("9");
+            };
+            Client.Connect();
+        }
+    }
+
+    Rival rival;
+
+    // Frames at four times real time, so that the network answers within the game's time-outs.
+    void Frame()
+    {
+        Thread.Sleep(5);
+        EngineHost.Frame();
+        rival?.Client.Service();
+    }
+
+    void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 3000 && !done(); i++)
+            Frame();
+        Assert.True(done());
+    }
+
+    static string State(object controller)
+    {
+        var state = controller.GetType().GetField("activeState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+        return (state as IState)?.GetName;
+    }
+
+    // A component on a new child, with its text, image, button and canvas references made the same way.
+    static T Part<T>(GameObject parent) where T : Component { return (T)Fill(Child(parent, typeof(T).Name).AddComponent(typeof(T))); }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    static Component Fill(Component c)
+    {
+        foreach (var f in c.GetType().GetFields())
+            if (f.GetValue(c) == null && new[] { typeof(Text), typeof(Image), typeof(Button), typeof(Canvas) }.Contains(f.FieldType))
+                f.SetValue(c, Fill(Child(c.gameObject, f.Name).AddComponent(f.FieldType)));
+        return c;
+    }
+
+    OnlineController Lobby()
+    {
+        new GameObject("Sound", typeof(SoundController));
+        var root = new GameObject("Online");
+        root.SetActive(false);
+        var lobby = root.AddComponent<OnlineController>();
+        lobby.assetsLoader = Part<AssetsLoader>(root);
+        lobby.avatarLoader = Part<AvatarLoader>(root);
+        lobby.photonController = Part<PhotonController>(root);
+        lobby.viewManager = Part<OnlineViewManager>(root);
+        lobby.lobbyMessage = Part<OnlineLobbyMessage>(root);
+        lobby.lobbyMessage.gameObject.AddComponent<EmergenceByAlphaUI>();
+        lobby.playerInfo = Part<OnlinePlayerInfoComponent>(root);
+        var board = lobby.leaderboard = Part<OnlineLeaderboard>(root);
+        board.listItems = new List<OnlineLeaderboardItem> { Part<OnlineLeaderboardItem>(board.gameObject) };
+        board.listSelectors = new List<GameObject> { Child(board.gameObject, "Selector") };
+        root.SetActive(true);
+        Until(() => State(lobby) == "Ready");
+        return lobby;
+    }
+
+    // The lobby's play with a rival already searching: matchmaking until the Game scene is asked for.
+    OnlineController ReachRoom()
+    {
+        var lobby = Lobby();
+        rival = new Rival();
+        Until(() => rival.Got.Count > 0);
+        ModelState.Values.Coins = 100;
+        lobby.OnClickButton("play");
+        Until(() => SceneManager.GetActiveScene().name == "Game");
+        return lobby;
+    }
+
+    [Fact]
+    public void LobbyRegistersTheNewDeviceShowsTheLeaderboardAndWantsTheBet()
+    {
+        var lobby = Lobby();
+
+        string[] web = log.ToString().Split('\n').Where(l => l.StartsWith("web -> ")).ToArray();
+        Assert.Contains("invalid uuid", web[0]);
+        Assert.Contains("\"cmd\":\"init\"", web[1]);
+        Assert.Contains("\"status\":\"OK\",\"player\"", web[2]);
+        Assert.Equal("Guest 1", Mahjong.Settings.Social.FirstName);
+        Assert.Equal("Guest 1", lobby.playerInfo.textName.text);
+        Assert.Equal("Guest 1", lobby.leaderboard.listItems[1].textName.text);
+
+        ModelState.Values.Coins = 24;
+        lobby.OnClickButton("play");
+        Assert.Equal("NoMoney", State(lobby));
+        Assert.Equal(string.Format(TextManager.GetString("notEnoughMoney"), 25), lobby.lobbyMessage.TextMessage);
+    }
+
+    [Fact]
+    public void PlayWithARivalSearchingOpensTheGameWithTheRoom()
+    {
+        ReachRoom();
+
+        var start = rival.Got.Single(m => m.StartsWith("30|")).Split('|');
+        var room = ModelState.Online.Room;
+        Assert.Equal(1, room.MyIndex);
+        Assert.Equal(start[2], room.coords);
+        Assert.Equal(start[3], room.tiles);
+        Assert.Equal(start[4], room.seed);
+        Assert.Equal(new[] { "Player", "Guest 1" }, room.UserNames);
+    }
+
+    [Fact]
+    public void OnlineMatchIsPlayedOnBothBoardsUntilOneIsCleared()
+    {
+        ReachRoom();
+        var game = SceneBuilder.Game();
+        Until(() => SceneBuilder.State(game) == "GamePlay");
+        var own = SceneBuilder.Single(game).Field;
+        var online = (MahjongOnlineManager)typeof(GameController).GetField("onlineManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        var rivals = online.Field;
+        Assert.Equal(own.Tiles.Values.Select(x => x.Type.Id), rivals.Tiles.Values.Select(x => x.Type.Id));
+        Assert.Equal(75, ModelState.Values.Coins);
+
+        var points = online.GameLevel.Points;
+        Func<Tile, int> index = x => Array.FindIndex(points, p => p.X == x.x && p.Y == x.y && p.Z == x.z);
+        var pair = rivals.GetHint();
+        int count = rivals.Tiles.Count;
+        rival.Client.OpCustom("11|" + index(pair.TileA) + "," + index(pair.TileB) + "|0");
+        Until(() => rivals.Tiles.Count == count - 2);
+        Assert.Equal(2f / count, game.playersSwitch.LevelRival, 3);
+
+        // One kind for every own tile, so that any two free tiles match and the board is cleared.
+        foreach (var x in own.Tiles.Values) x.Type = TileType.TilesDict[10];
+        string first = null;
+        while (own.Tiles.Count > 0)
+        {
+            pair = own.GetHint();
+            first = first ?? "31|1|" + index(pair.TileA) + "," + index(pair.TileB) + "|1|0|";
+            foreach (var x in new[] { pair.TileA, pair.TileB })
+                game.fieldManager.tilesParent.GetComponentsInChildren<TileUnity>().First(u => u.Tile == x).SimpleButton.SendPress();
+            for (int i = 0; i < 10; i++) Frame();
+        }
+        Until(() => SceneBuilder.State(game) == "GameOver");
+
+        Assert.Contains(rival.Got, m => m.StartsWith(first));
+        Assert.StartsWith("50|1|room1|1|", rival.Got.Last());
+        Assert.Equal(75 + 45, ModelState.Values.Coins);
+    }
+
+    WebManager Web()
+    {
+        ModelState.SceneAwake();
+        var web = new GameObject("Web manager", typeof(WebManager)).GetComponent<WebManager>();
+        bool done = false;
+        web.Init(r => done = true);
+        Until(() => done);
+        return web;
+    }
+
+    [Fact]
+    public void SyncIsStoredAndAPurchaseIsRefused()
+    {
+        var web = Web();
+        ResponseSync sync = null;
+        ResponseReceipt receipt = null;
+        web.Sync("coins=250", r => sync = r);
+        web.Purchase("{\"Store\":\"GooglePlay\",\"TransactionID\":\"t1\",\"Payload\":\"p\"}", r => receipt = r);
+        Until(() => sync != null && receipt != null);
+
+        Assert.Equal("coins=250", servers.Players[MainSettings.DeviceUID].Data);
+        Assert.Equal("ERROR", receipt.status);
+    }
+
+    [Fact]
+    public void LogoutTakesTheNameAndAvatarOfTheUnbindAnswer()
+    {
+        Mahjong.Settings.Social.AuthType = Mahjong.AuthType.Facebook;
+        Mahjong.Settings.Social.FirstName = "Fb Player";
+        var web = Web();
+        Assert.Equal("Fb Player", servers.Players[MainSettings.DeviceUID].Name);
+        var root = new GameObject("Social");
+        root.SetActive(false);
+        var screen = (SocialControllerFB)Fill(root.AddComponent<SocialControllerFB>());
+        screen.webManager = web;
+        screen.message = Part<WorldMessage>(root);
+        root.SetActive(true);
+        EngineHost.Frame();
+
+        screen.OnButtonVK("vk");
+        Until(() => Mahjong.Settings.Social.FirstName.Length > 0);
+
+        Assert.Equal(Mahjong.AuthType.None, Mahjong.Settings.Social.AuthType);
+        Assert.Equal("Guest 1", Mahjong.Settings.Social.FirstName);
+        Assert.Equal(servers.Web.Url + "/avatar/guest.png", Mahjong.Settings.Social.Avatar);
+    }
+}
