@@ -364,7 +364,7 @@ namespace UnityEngine
 			for (var t = type; t != null && !engineTypes.Contains(t) && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized) continue;
+					if (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
 					if (CopyValue(f.GetValue(from), f.FieldType, map, out var value))
 						f.SetValue(to, value);
 				}

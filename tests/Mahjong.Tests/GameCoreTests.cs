@@ -55,7 +55,7 @@ public class GameCoreTests
         Assert.Same(level, ModelState.Games.CurrentLevel);
         Assert.Equal(24, single.Field.Tiles.Count);
 
-        while (single.Field.Tiles.Count > 0) PlayHint(game);
+        for (int i = 0; i < 12; i++) PlayHint(game);
 
         Assert.Equal("GameOver", State(game));
         Assert.Equal(1, level.CountPasses);
@@ -92,7 +92,7 @@ public class GameCoreTests
         ClickTotem(game, 2);        // scramble: a top pair taken off, the kinds dealt anew
         Assert.Equal("WaitScramble", State(game));
         Assert.Equal(22, field.Tiles.Count);
-        Assert.Equal(40, single.PlayData.Score);
+        Assert.Equal(20, single.PlayData.Score);     // the pair taken off scores as a play
         Assert.True(FramesUntil(() => State(game) == "GamePlay"));
 
         ClickTotem(game, 3);        // autoplay: the totem's power of 5 pairs, then back to play
@@ -107,7 +107,7 @@ public class GameCoreTests
     {
         var game = Playing();
         var single = Single(game);
-        while (single.Field.Tiles.Count > 10) PlayHint(game);
+        for (int i = 0; i < 7; i++) PlayHint(game);                  // 5 pairs left: the totem's power
         ModelState.Values.Lives = ModelState.Values.LivesBase - 2;
 
         ClickTotem(game, 3);

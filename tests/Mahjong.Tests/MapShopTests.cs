@@ -93,10 +93,11 @@ public class MapShopTests
     [Fact]
     public void LevelClickOpensTheInfoWithBoostersAndPlaySpendsALife()
     {
+        ModelState.Games.OpenUpTo(1, 3);
         var map = Map();
         ModelState.Boosters["TileGold"].Add(2);
 
-        map.worldComponent.maps[0].levels[0].OnClick();
+        map.worldComponent.maps[0].levels[5].OnClick();
         Frames(60);
         Assert.True(map.levelInfoComponent.GetComponentInChildren<Canvas>().enabled);
         Assert.Equal("2", map.boostersComponent.boosters[1].textCount.text);
@@ -108,7 +109,7 @@ public class MapShopTests
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.Equal(4, ModelState.Values.Lives);
         Assert.Equal(1, ModelState.Boosters["TileGold"].Count);
-        Assert.Same(ModelState.Games[0][0], ModelState.Games.CurrentLevel);
+        Assert.Same(ModelState.Games[0][5], ModelState.Games.CurrentLevel);
     }
 
     [Fact]

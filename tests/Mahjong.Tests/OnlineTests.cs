@@ -8,7 +8,6 @@ using Mahjong;
 using Servers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using ModelState = Mahjong.Model.Model;
 
@@ -31,7 +30,7 @@ public class OnlineTests : IDisposable
 
     public void Dispose()
     {
-        servers.Stop(); File.WriteAllText("/tmp/online.log", log.ToString()); File.WriteAllText("/tmp/online.log", log.ToString());
+        servers.Stop();
         ModelState.Online = null;
         File.Delete(TestEngine.Prefs);
     }
@@ -87,40 +86,13 @@ public class OnlineTests : IDisposable
         return (state as IState)?.GetName;
     }
 
-    // A component on a new child, with its text, image, button and canvas references made the same way.
-    static T Part<T>(GameObject parent) where T : Component { return (T)Fill(Child(parent, typeof(T).Name).AddComponent(typeof(T))); }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    static Component Fill(Component c)
-    {
-        foreach (var f in c.GetType().GetFields())
-            if (f.GetValue(c) == null && new[] { typeof(Text), typeof(Image), typeof(Button), typeof(Canvas) }.Contains(f.FieldType))
-                f.SetValue(c, Fill(Child(c.gameObject, f.Name).AddComponent(f.FieldType)));
-        return c;
-    }
-
     OnlineController Lobby()
     {
         new GameObject("Sound", typeof(SoundController));
         var root = new GameObject("Online");
         root.SetActive(false);
         var lobby = root.AddComponent<OnlineController>();
-        lobby.assetsLoader = Part<AssetsLoader>(root);
-        lobby.avatarLoader = Part<AvatarLoader>(root);
-        lobby.photonController = Part<PhotonController>(root);
-        lobby.viewManager = Part<OnlineViewManager>(root);
-        lobby.lobbyMessage = Part<OnlineLobbyMessage>(root);
-        lobby.lobbyMessage.gameObject.AddComponent<EmergenceByAlphaUI>();
-        lobby.playerInfo = Part<OnlinePlayerInfoComponent>(root);
-        var board = lobby.leaderboard = Part<OnlineLeaderboard>(root);
-        board.listItems = new List<OnlineLeaderboardItem> { Part<OnlineLeaderboardItem>(board.gameObject) };
-        board.listSelectors = new List<GameObject> { Child(board.gameObject, "Selector") };
+        SceneBuilder.Fill(lobby);
         root.SetActive(true);
         Until(() => State(lobby) == "Ready");
         return lobby;
@@ -149,7 +121,7 @@ public class OnlineTests : IDisposable
         Assert.Contains("\"status\":\"OK\",\"player\"", web[2]);
         Assert.Equal("Guest 1", Mahjong.Settings.Social.FirstName);
         Assert.Equal("Guest 1", lobby.playerInfo.textName.text);
-        Assert.Equal("Guest 1", lobby.leaderboard.listItems[1].textName.text);
+        Assert.Equal("Guest 1", lobby.leaderboard.listItems.Last().textName.text);
 
         ModelState.Values.Coins = 24;
         lobby.OnClickButton("play");
@@ -194,7 +166,7 @@ public class OnlineTests : IDisposable
         // One kind for every own tile, so that any two free tiles match and the board is cleared.
         foreach (var x in own.Tiles.Values) x.Type = TileType.TilesDict[10];
         string first = null;
-        while (own.Tiles.Count > 0)
+        for (int n = 0; n < 40 && own.Tiles.Count > 0; n++)
         {
             pair = own.GetHint();
             first = first ?? "31|1|" + index(pair.TileA) + "," + index(pair.TileB) + "|1|0|";
@@ -242,9 +214,9 @@ public class OnlineTests : IDisposable
         Assert.Equal("Fb Player", servers.Players[MainSettings.DeviceUID].Name);
         var root = new GameObject("Social");
         root.SetActive(false);
-        var screen = (SocialControllerFB)Fill(root.AddComponent<SocialControllerFB>());
+        var screen = root.AddComponent<SocialControllerFB>();
         screen.webManager = web;
-        screen.message = Part<WorldMessage>(root);
+        SceneBuilder.Fill(screen);
         root.SetActive(true);
         EngineHost.Frame();
 

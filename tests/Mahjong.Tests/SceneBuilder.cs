@@ -96,6 +96,8 @@ public static class SceneBuilder
         tile.AddComponent<TileMovement>();
         tile.AddComponent<BoxCollider>();
         foreach (var star in game.messageGameOver.imageStars) Fill(star.gameObject.AddComponent<BumpingComponent>());
+        var prize = game.messageGameOver.messagePrize;
+        foreach (var image in new[] { prize.imageGameFail, prize.chestImageClose, prize.chestImageOpen }) image.gameObject.AddComponent<EmergenceByAlphaUI>();
         root.SetActive(true);
         return game;
     }

@@ -25,11 +25,11 @@ namespace Mahjong
 
         /// <summary>
         /// Applies the selected booster: a gold pair, time tiles among the kinds, or a doubled score or
-        /// XP.
+        /// XP. Online none applies, so that the rival's copy of this board stays alike.
         /// </summary>
         public void Initialization()
         {
-            BoosterType booster = Model.Model.Boosters.Select.boosterType;
+            BoosterType booster = Model.Model.Online == null ? Model.Model.Boosters.Select.boosterType : BoosterType.Empty;
             gameLevel.CollectionTile.UseTimeTiles = booster == BoosterType.TileTime;
             PlayData.BoosterFactorScore = booster == BoosterType.FactorScore ? 2 : 1;
             factorXP = booster == BoosterType.FactorXP ? 2 : 1;
