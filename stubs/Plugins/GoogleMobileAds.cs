@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api, AdMob): a banner request loads a blank
-// ad at once (OnAdLoaded); hiding it does nothing.
+// ad at once (OnAdLoaded); hiding it only says so on the console.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -52,6 +52,7 @@ namespace GoogleMobileAds.Api
 
         public void Hide()
         {
+            UnityEngine.Debug.Log("AdMob banner hidden");
         }
     }
 }

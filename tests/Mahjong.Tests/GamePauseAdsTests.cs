@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Mahjong;
 using UnityEngine;
@@ -99,12 +101,25 @@ public class GamePauseAdsTests
         var game = Row(10, 10);
         Assert.Same(ads, AdsController.Main);
 
-        PlayEnds(game);         // the banner's Hide is called on entering the game over
-        Assert.Equal("GameOver", State(game));
-        Assert.True(FramesUntil(() => game.messageGameOver.CanvasEnabled));
+        var console = new StringWriter();
+        var standard = Console.Out;
+        Console.SetOut(console);
+        try
+        {
+            PlayEnds(game);
+            Assert.Equal("GameOver", State(game));
+            Assert.Contains("AdMob banner hidden", console.ToString());
+            Assert.True(FramesUntil(() => game.messageGameOver.CanvasEnabled));
+            Assert.DoesNotContain("interstitial", console.ToString());
 
-        game.messageGameOver.OnClickButton("next");     // the interstitial is shown, then the map
-        Assert.True(FramesUntil(() => SceneManager.GetActiveScene().name == "Maps"));
+            game.messageGameOver.OnClickButton("next");
+            Assert.True(FramesUntil(() => SceneManager.GetActiveScene().name == "Maps"));
+            Assert.Contains("AdMediator interstitial shown and closed", console.ToString());
+        }
+        finally
+        {
+            Console.SetOut(standard);
+        }
     }
 
     [Fact]
