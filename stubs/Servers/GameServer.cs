@@ -45,6 +45,7 @@ namespace Servers
         readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
         readonly Random random = new Random();
         Room waiting;
+        int made;
         public int Port { get; }
         public string Address { get { return "127.0.0.1:" + Port; } }
 
@@ -154,7 +155,7 @@ namespace Servers
             var room = waiting;
             if (room == null)
             {
-                room = waiting = new Room { Id = "room" + (rooms.Count + 1) };
+                room = waiting = new Room { Id = "room" + ++made };
                 rooms[room.Id] = room;
             }
             string type = room.Seats.Any(x => x.Uid != null && x.Uid != ses.Uid) ? "2" : "1";

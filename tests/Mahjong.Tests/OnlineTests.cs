@@ -163,16 +163,22 @@ public class OnlineTests : IDisposable
         Until(() => rivals.Tiles.Count == count - 2);
         Assert.Equal(2f / count, game.playersSwitch.LevelRival, 3);
 
-        // One kind for every own tile, so that any two free tiles match and the board is cleared.
+        // One kind for every own tile, so that any two free tiles match; a board left stuck by its
+        // stacks is scrambled from the no-moves screen (a pair is taken off).
         foreach (var x in own.Tiles.Values) x.Type = TileType.TilesDict[10];
         string first = null;
-        for (int n = 0; n < 40 && own.Tiles.Count > 0; n++)
+        for (int n = 0; n < 60 && own.Tiles.Count > 0; n++)
         {
-            pair = own.GetHint();
-            first = first ?? "31|1|" + index(pair.TileA) + "," + index(pair.TileB) + "|1|0|";
-            foreach (var x in new[] { pair.TileA, pair.TileB })
-                game.fieldManager.tilesParent.GetComponentsInChildren<TileUnity>().First(u => u.Tile == x).SimpleButton.SendPress();
-            for (int i = 0; i < 10; i++) Frame();
+            if (SceneBuilder.State(game) == "GameNoMoves")
+                game.totems[2].GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+            else
+            {
+                pair = own.GetHint();
+                first = first ?? "31|1|" + index(pair.TileA) + "," + index(pair.TileB) + "|1|0|";
+                foreach (var x in new[] { pair.TileA, pair.TileB })
+                    game.fieldManager.tilesParent.GetComponentsInChildren<TileUnity>().First(u => u.Tile == x).SimpleButton.SendPress();
+            }
+            Until(() => own.Tiles.Count == 0 || SceneBuilder.State(game) == "GamePlay" || SceneBuilder.State(game) == "GameNoMoves");
         }
         Until(() => SceneBuilder.State(game) == "GameOver");
 
