@@ -215,21 +215,18 @@ public class OnlineTests : IDisposable
     public void LogoutTakesTheNameAndAvatarOfTheUnbindAnswer()
     {
         Mahjong.Settings.Social.AuthType = Mahjong.AuthType.Facebook;
+        Mahjong.Settings.Social.Id = "42";
         Mahjong.Settings.Social.FirstName = "Fb Player";
+        Mahjong.Settings.Social.LastName = "Lee";
         var web = Web();
         Assert.Equal("Fb Player", servers.Players[MainSettings.DeviceUID].Name);
-        var root = new GameObject("Social");
-        root.SetActive(false);
-        var screen = root.AddComponent<SocialControllerFB>();
-        screen.webManager = web;
-        SceneBuilder.Fill(screen);
-        root.SetActive(true);
-        EngineHost.Frame();
-
+        var screen = SceneBuilder.SignIn(web);
         screen.OnButtonVK("vk");
         Until(() => Mahjong.Settings.Social.FirstName.Length > 0);
 
         Assert.Equal(Mahjong.AuthType.None, Mahjong.Settings.Social.AuthType);
+        Assert.Equal("", Mahjong.Settings.Social.Id + Mahjong.Settings.Social.LastName);
+        Assert.True(screen.buttonGuest.gameObject.activeSelf);
         Assert.Equal("Guest 1", Mahjong.Settings.Social.FirstName);
         Assert.Equal(servers.Web.Url + "/avatar/guest.png", Mahjong.Settings.Social.Avatar);
     }

@@ -102,6 +102,19 @@ public static class SceneBuilder
         return game;
     }
 
+    /// <summary>The Social scene: the sign-in screen with the given web manager, started.</summary>
+    public static SocialControllerFB SignIn(WebManager web)
+    {
+        var root = new GameObject("Social");
+        root.SetActive(false);
+        var screen = root.AddComponent<SocialControllerFB>();
+        screen.webManager = web;
+        Fill(screen);
+        root.SetActive(true);
+        EngineHost.Frame();
+        return screen;
+    }
+
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++) EngineHost.Frame();
