@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using Mahjong;
+using Xunit;
+
+// The helpers DebugF and Mahjong.Utils, as the game's code calls them.
+[Collection("Engine")]
+public class HelpersTests
+{
+    [Fact]
+    public void DebugMappingWritesEveryValueOnOneLine()
+    {
+        var console = new StringWriter();
+        var standard = Console.Out;
+        Console.SetOut(console);
+        try
+        {
+            DebugF.Mapping(1, null, new[] { 2, 3 }, new int[0], "a");
+            DebugF.Mapping();
+        }
+        finally
+        {
+            Console.SetOut(standard);
+        }
+        Assert.Equal(new[] { "1; null; { 2, 3 }; { }a; ", "No items to mapping" }, console.ToString().TrimEnd().Split(System.Environment.NewLine));
+    }
+
+    [Fact]
+    public void UtilsJoinAndShuffleCollections()
+    {
+        Assert.Equal("1, 2, 3", Utils.ToString(Utils.CreateList(1, 2, 3)));
+        Assert.Equal("1;2", Utils.ToString(new[] { 1, 2 }, ";"));
+        Assert.Equal("1, 2\n3", Utils.ToString(new[] { new[] { 1, 2 }, new[] { 3 } }, ";"));
+        Assert.Equal("Array is empty", Utils.ToString(new int[0]));
+        Assert.Equal("Array in null", Utils.ToString((int[])null));
+
+        var shuffled = Utils.ArrayShufle(Enumerable.Range(0, 50).ToArray());
+        Assert.Equal(Enumerable.Range(0, 50), shuffled.OrderBy(x => x));
+        Assert.Equal(new[] { 7, 7, 7 }, Utils.CreateArray(3, 7));
+    }
+}
