@@ -23,7 +23,6 @@ public class MapShopTests
     // view of the scroll), the sound and the tile sets; no backend (the init request fails).
     static MapController Map()
     {
-        PlayerPrefs.SetString("server_web", "http://127.0.0.1:9");
         new GameObject("Sound", typeof(SoundController));
         TileSets();
         var root = new GameObject("Maps");

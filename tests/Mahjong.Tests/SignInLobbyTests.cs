@@ -26,8 +26,7 @@ public class SignInLobbyTests
 
     static SocialControllerFB SignInScreen()
     {
-        // No backend in these tests: the screen's requests go to a closed local port and fail.
-        PlayerPrefs.SetString("server_web", "http://127.0.0.1:9");
+        // No backend in these tests: the screen's requests fail.
         return SceneBuilder.SignIn(new GameObject("Web manager", typeof(WebManager)).GetComponent<WebManager>());
     }
 

@@ -3,8 +3,8 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>A new run of the game for each test: its own PlayerPrefs file, no objects, the model
-/// not yet loaded.</summary>
+/// <summary>A new run of the game for each test: its own PlayerPrefs file, whose server settings
+/// point at a closed port of this machine, no objects, the model not yet loaded.</summary>
 public static class TestEngine
 {
     public static string Prefs { get; private set; }
@@ -13,6 +13,8 @@ public static class TestEngine
     {
         Prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
         Restart();
+        PlayerPrefs.SetString("server_web", "http://127.0.0.1:9");
+        PlayerPrefs.SetString("server_game", "127.0.0.1:9");
     }
 
     /// <summary>The program started again on the same PlayerPrefs file.</summary>
