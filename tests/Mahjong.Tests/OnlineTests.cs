@@ -80,12 +80,6 @@ public class OnlineTests : IDisposable
         Assert.True(done());
     }
 
-    static string State(object controller)
-    {
-        var state = controller.GetType().GetField("activeState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
-        return (state as IState)?.GetName;
-    }
-
     OnlineController Lobby()
     {
         new GameObject("Sound", typeof(SoundController));
@@ -94,7 +88,7 @@ public class OnlineTests : IDisposable
         var lobby = root.AddComponent<OnlineController>();
         SceneBuilder.Fill(lobby);
         root.SetActive(true);
-        Until(() => State(lobby) == "Ready");
+        Until(() => SceneBuilder.State(lobby) == "Ready");
         return lobby;
     }
 
@@ -125,7 +119,7 @@ public class OnlineTests : IDisposable
 
         ModelState.Values.Coins = 24;
         lobby.OnClickButton("play");
-        Assert.Equal("NoMoney", State(lobby));
+        Assert.Equal("NoMoney", SceneBuilder.State(lobby));
         Assert.Equal(string.Format(TextManager.GetString("notEnoughMoney"), 25), lobby.lobbyMessage.TextMessage);
     }
 

@@ -131,10 +131,11 @@ public static class SceneBuilder
         return true;
     }
 
-    /// <summary>The name of GameController's active state (GamePlay, GameNoMoves, GameOver...).</summary>
-    public static string State(GameController game)
+    /// <summary>The name of a controller's active state (GameController's GamePlay, GameNoMoves,
+    /// GameOver...; OnlineController's Ready...).</summary>
+    public static string State(object controller)
     {
-        var state = typeof(GameController).GetField("activeState", All).GetValue(game);
+        var state = controller.GetType().GetField("activeState", All).GetValue(controller);
         return (string)state?.GetType().GetProperty("GetName").GetValue(state);
     }
 
