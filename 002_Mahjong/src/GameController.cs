@@ -704,7 +704,10 @@ public class GameController : MonoBehaviour
                 // and bounce straight back here.
                 SingleManager.PlayData.PlayResult = PlayResult.ValidMove;
                 Dashboard.Undo();
-                if (IsOnline) Interpreter.Undo(pair);
+                if (IsOnline)
+                {
+                    Interpreter.Undo(pair);
+                }
                 Field.Backlight = Model.Values.Backlight;
                 ChangeState(GamePlay.Name);
             }

@@ -49,11 +49,16 @@ public class GameCoreTests
     [Fact]
     public void SoloLevelIsPlayedToTheGameOver()
     {
+        ModelState.SceneAwake();
+        ModelState.Boosters["FactorXP"].Add(1);
+        Assert.True(ModelState.Boosters.TrySelect(ModelState.Boosters["FactorXP"]));
         var game = Playing();
         var single = Single(game);
         var level = ModelState.Games[0][0];
         Assert.Same(level, ModelState.Games.CurrentLevel);
         Assert.Equal(24, single.Field.Tiles.Count);
+        Assert.True(FramesUntil(() => ModelState.Reward[0] != null));
+        ModelState.Reward[0].xp[2, 0] = ModelState.Reward[0].xp[2, 1] = 7;
 
         for (int i = 0; i < 12; i++) PlayHint(game);
 
@@ -65,6 +70,7 @@ public class GameCoreTests
         Assert.True(level.BestTime > 0);
         Assert.True(ModelState.Games[0][1].IsAvailable);
         Assert.Equal(1, ModelState.Games.LastLevel.Id);
+        Assert.Equal(14, ModelState.Values.XP);        // the map's XP row for 2 stars, doubled by FactorXP
 
         game.messageGameOver.OnClickButton("next");
         Assert.True(FramesUntil(() => SceneManager.GetActiveScene().name == "Maps"));

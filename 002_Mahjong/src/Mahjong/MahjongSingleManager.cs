@@ -117,7 +117,8 @@ namespace Mahjong
         {
             int stars = PlayData.CountStar;
             var prize = new RewardData(gameLevel, stars, gameLevel.SetPassedStar(stars));
-            prize.CountXP = PlayData.Score / 10 * factorXP;
+            RewardItem row = Model.Model.Reward[gameLevel.IdMap];
+            prize.CountXP = Utils.RandomValue.Next(row.xp[stars, 0], row.xp[stars, 1]) * factorXP;
             PlayData.GameOver(this, prize);
             if (Model.Model.Games.CurrentLevelIsLast)
             {
