@@ -1,9 +1,14 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): sign-in without any Facebook server. FB.Init
 // succeeds at once; a login succeeds as the one local account below; FB.API("/me...") answers that
-// account's id, name, first and last name and picture; sharing, invites, requests, group joins, app
-// links and every other graph call answer with an empty success. Callbacks are called at once.
+// account's id, name, first and last name and picture; a photo posted to "me/photos" is kept in a
+// temporary file and answered with a new id, and "<id>/picture" answers that file's address (an error
+// for an id it does not hold); sharing, invites, requests, group joins, app links and every other
+// graph call answer with an empty success. App events and shares are printed on the console.
+// Callbacks are called at once.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -50,17 +55,18 @@ namespace Facebook.Unity
         IEnumerable<string> To { get; }
     }
 
-    /// <summary>A successful answer: no error, not cancelled, the dictionary read from RawResult.</summary>
+    /// <summary>An answer: the given error (none for a success), not cancelled, the dictionary read from RawResult.</summary>
     internal class Result : ILoginResult, IGraphResult, IShareResult, IAppInviteResult, IGroupJoinResult,
         IAccessTokenRefreshResult, IAppLinkResult, IAppRequestResult
     {
-        public Result(string rawResult)
+        public Result(string rawResult, string error = null)
         {
             RawResult = rawResult;
+            Error = error;
             ResultDictionary = MiniJSON.Json.Deserialize(rawResult) as Dictionary<string, object>;
         }
 
-        public string Error { get { return null; } }
+        public string Error { get; private set; }
         public bool Cancelled { get { return false; } }
         public string RawResult { get; private set; }
         public IDictionary<string, object> ResultDictionary { get; private set; }
@@ -103,6 +109,8 @@ namespace Facebook.Unity
         const string Profile = "{\"id\":\"" + UserId + "\",\"name\":\"Local Player\",\"first_name\":\"Local\","
             + "\"last_name\":\"Player\",\"picture\":{\"data\":{\"url\":\"\"}}}";
         const string Empty = "{}";
+        // The uploaded photos: id to the file that holds the photo's bytes.
+        static readonly Dictionary<string, string> photos = new Dictionary<string, string>();
 
         public static string AppId { get { return "0"; } }
 
@@ -119,6 +127,7 @@ namespace Facebook.Unity
 
         public static void ActivateApp()
         {
+            Debug.Log("FB.ActivateApp");
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
@@ -132,15 +141,48 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        /// <summary>"me" (with or without a leading slash and a query) answers the local account; any other path an empty success.</summary>
+        /// <summary>"me" (with or without a leading slash and a query) answers the local account; a POST to
+        /// "me/photos" keeps the form's file and answers its id; "<id>/picture" answers the kept photo's
+        /// address; any other path an empty success.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, WWWForm formData = null)
         {
             string path = query.Split('?')[0].Trim('/');
-            Answer(callback, method == HttpMethod.GET && path == "me" ? Profile : Empty);
+            if (method == HttpMethod.POST && path == "me/photos")
+            {
+                string id = (photos.Count + 1).ToString();
+                photos[id] = Path.GetTempFileName();
+                File.WriteAllBytes(photos[id], FileOf(formData));
+                Answer(callback, "{\"id\":\"" + id + "\"}");
+            }
+            else if (method == HttpMethod.GET && path.EndsWith("/picture"))
+            {
+                string id = path.Substring(0, path.Length - "/picture".Length), file;
+                if (photos.TryGetValue(id, out file))
+                    Answer(callback, "{\"data\":{\"url\":\"" + new Uri(file).AbsoluteUri + "\"}}");
+                else
+                    Answer(callback, "{\"error\":{\"message\":\"No photo " + id + "\"}}", "No photo " + id);
+            }
+            else
+                Answer(callback, method == HttpMethod.GET && path == "me" ? Profile : Empty);
+        }
+
+        /// <summary>The bytes of the first file part of the form's multipart data.</summary>
+        static byte[] FileOf(WWWForm form)
+        {
+            string body = Encoding.Latin1.GetString(form.data);
+            string boundary = body.Substring(0, body.IndexOf("\r\n"));
+            foreach (string part in body.Split(boundary))
+                if (part.Contains("filename="))
+                {
+                    int start = part.IndexOf("\r\n\r\n") + 4;
+                    return Encoding.Latin1.GetBytes(part.Substring(start, part.Length - start - 2));
+                }
+            return new byte[0];
         }
 
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
+            Debug.Log("FB.ShareLink " + contentURL + " \"" + contentTitle + "\" photo " + photoURL);
             Answer(callback, Empty);
         }
 
@@ -161,12 +203,13 @@ namespace Facebook.Unity
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
+            Debug.Log("FB.LogAppEvent " + logEvent + " " + valueToSum + " " + (parameters == null ? "" : string.Join(", ", parameters)));
         }
 
-        static void Answer<T>(FacebookDelegate<T> callback, string rawResult) where T : IResult
+        static void Answer<T>(FacebookDelegate<T> callback, string rawResult, string error = null) where T : IResult
         {
             if (callback != null)
-                callback((T)(IResult)new Result(rawResult));
+                callback((T)(IResult)new Result(rawResult, error));
         }
 
         public static class Mobile

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK's example scene bases (Facebook.Unity.Example): ConsoleBase, MenuBase,
-// LogView and Constants, which the example menus derive from and call. No GUI is drawn: every button
-// reads as not pressed, and the log goes to the console.
+// LogView and Constants, which the example menus derive from and call. No GUI is drawn: a button reads
+// as pressed once for each time the host has put its label in MenuBase.ButtonsPressed, and the log goes
+// to the console.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Facebook.Unity.Example
@@ -12,6 +14,9 @@ namespace Facebook.Unity.Example
 
     public abstract class MenuBase : ConsoleBase
     {
+        /// <summary>Labels of the buttons the host presses; a press is taken by the next OnGUI that draws that button.</summary>
+        public static HashSet<string> ButtonsPressed { get; } = new HashSet<string>();
+
         protected abstract void GetGui();
 
         protected void OnGUI()
@@ -21,7 +26,7 @@ namespace Facebook.Unity.Example
 
         protected bool Button(string label)
         {
-            return false;
+            return ButtonsPressed.Remove(label);
         }
 
         protected void HandleResult(IResult result)

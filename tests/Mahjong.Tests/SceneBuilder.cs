@@ -115,6 +115,23 @@ public static class SceneBuilder
         return screen;
     }
 
+    /// <summary>What the action writes on the console.</summary>
+    public static string ConsoleOf(Action action)
+    {
+        var console = new System.IO.StringWriter();
+        var standard = Console.Out;
+        Console.SetOut(console);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(standard);
+        }
+        return console.ToString();
+    }
+
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++) EngineHost.Frame();

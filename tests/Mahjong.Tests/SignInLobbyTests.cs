@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using Facebook.Unity;
+using Facebook.Unity.Example;
 using Mahjong;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -69,11 +72,34 @@ public class SignInLobbyTests
 
         Assert.False(screen.buttonGuest.gameObject.activeSelf);
         Assert.Equal("Log out of Facebook", screen.textButtonVk.text);
+
+        // The screenshot share: the photo uploaded, its address asked, the link shared with it.
+        string shared = SceneBuilder.ConsoleOf(() => { screen.Feed(); SceneBuilder.Frames(1); });
+        string photo = shared.Substring(shared.IndexOf("\" photo ") + 8).Split('\n')[0].Trim();
+        Assert.Contains("FB.ShareLink https://fb.me/1807105449532333 \"Victory!\" photo file:", shared);
+        Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, File.ReadAllBytes(new Uri(photo).LocalPath));
+
         Assert.Equal("Lobby", SceneAsked());
         EngineHost.UsePlayerPrefs(TestEngine.Prefs);
         Assert.Equal(AuthType.Facebook, Settings.Social.AuthType);
         Assert.Equal(AccessToken.CurrentAccessToken.UserId, Settings.Social.Id);
         Assert.Equal("Local Player", Settings.Social.FirstName);
+    }
+
+    // The SDK's example menus, each button pressed and drawn through the menu's OnGUI.
+    [Theory]
+    [InlineData("AccessTokenMenu", "Refresh Access Token", "{}")]
+    [InlineData("AppEvents", "Log FB App Event", "FB.LogAppEvent fb_mobile_achievement_unlocked  [fb_description, Clicked 'Log AppEvent' button]\nYou may see results showing up at https://www.facebook.com/analytics/0")]
+    [InlineData("AppLinks", "Get App Link", "{}")]
+    public void ExampleMenuButtonReachesItsCall(string menu, string button, string log)
+    {
+        var go = new GameObject(menu, typeof(SocialControllerFB).Assembly.GetType("Facebook.Unity.Example." + menu));
+        Assert.Equal("", SceneBuilder.ConsoleOf(() => go.SendMessage("OnGUI")));
+
+        MenuBase.ButtonsPressed.Add(button);
+
+        Assert.Equal(log, SceneBuilder.ConsoleOf(() => go.SendMessage("OnGUI")).Trim().Replace("\r", ""));
+        Assert.Empty(MenuBase.ButtonsPressed);
     }
 
     [Theory]
