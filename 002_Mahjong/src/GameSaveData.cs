@@ -29,7 +29,7 @@ public static class GameSaveData
         try
         {
             byte[] data = Convert.FromBase64String(stored);
-            if (data.Length < IvSize + MacSize + 16 || !MacMatches(data))
+            if (!MacMatches(data))
                 throw new CryptographicException("The stored value does not check out");
 
             byte[] iv = new byte[IvSize];

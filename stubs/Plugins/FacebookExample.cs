@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK's example scene bases (Facebook.Unity.Example): ConsoleBase, MenuBase,
 // LogView and Constants, which the example menus derive from and call. No GUI is drawn: a button reads
-// as pressed once for each time the host has put its label in MenuBase.ButtonsPressed, and the log goes
-// to the console.
+// as pressed once after the host has put its label in MenuBase.ButtonsPressed, and the log goes to the
+// console.
 using System.Collections.Generic;
 using UnityEngine;
 

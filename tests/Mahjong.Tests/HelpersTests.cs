@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Mahjong;
 using Xunit;
@@ -11,19 +9,12 @@ public class HelpersTests
     [Fact]
     public void DebugMappingWritesEveryValueOnOneLine()
     {
-        var console = new StringWriter();
-        var standard = Console.Out;
-        Console.SetOut(console);
-        try
+        string console = SceneBuilder.ConsoleOf(() =>
         {
             DebugF.Mapping(1, null, new[] { 2, 3 }, new int[0], "a");
             DebugF.Mapping();
-        }
-        finally
-        {
-            Console.SetOut(standard);
-        }
-        Assert.Equal(new[] { "1; null; { 2, 3 }; { }a; ", "No items to mapping" }, console.ToString().TrimEnd().Split(System.Environment.NewLine));
+        });
+        Assert.Equal(new[] { "1; null; { 2, 3 }; { }a; ", "No items to mapping" }, console.TrimEnd().Split(System.Environment.NewLine));
     }
 
     [Fact]
