@@ -144,6 +144,11 @@ public class GameController : MonoBehaviour
             if (IsOnline)
             {
                 OnEnterOnline(oldState, args);
+                // A match already over has left for its game over: no move is run.
+                if (OnlineManager.IsGameOver)
+                {
+                    return;
+                }
             }
             Dashboard.IsPlaying = true;
             counterTime = 0;
@@ -922,6 +927,11 @@ public class GameController : MonoBehaviour
             if (IsOnline)
             {
                 OnEnterOnline(oldState, args);
+                // A match already over has left for its game over: play does not start.
+                if (OnlineManager.IsGameOver)
+                {
+                    return;
+                }
             }
             PlayersSwitch.IsShowPlayer = true;
             Dashboard.IsPlaying = true;

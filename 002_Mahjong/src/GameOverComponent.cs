@@ -54,6 +54,9 @@ public class GameOverComponent : MonoBehaviour {
 	public void ShowSingle(Mahjong.Model.GamePlayData data)
 	{
 		this.ShowInternal ();
+		// An online result shown before hides the stars and the prize.
+		this.starsParent.SetActive (true);
+		this.prizeParent.SetActive (true);
 		// The coroutine yields until the show animation reports success, so the header and star
 		// reset below are done before any counting starts.
 		StartCoroutine (this.Showing (data));
@@ -226,7 +229,11 @@ public class GameOverComponent : MonoBehaviour {
 	// Завершение анимации при скрытии
 	private void EmergenceHideEnd(bool result)
 	{
-		this.CanvasEnabled = false;
+		// A hide cut short by a new show leaves the canvas on.
+		if (result)
+		{
+			this.CanvasEnabled = false;
+		}
 	}
 	#endregion
 

@@ -59,6 +59,10 @@ public class GameOverReward : MonoBehaviour
 	{
 		this.IsShow = true;
 		this.IsQuestionPlay = true;
+		// Items of a reward shown before are hidden again.
+		for (int a = 0; a < this.rewardItems.Length; a++) {
+			this.rewardItems [a].IsShow = false;
+		}
 		imageGameFail.gameObject.SendMessage ("EmergenceReset");
 		this.chestImageClose.gameObject.SendMessage ("EmergenceReset");
 		this.chestImageOpen.gameObject.SendMessage ("EmergenceReset");
@@ -217,7 +221,7 @@ public class GameOverReward : MonoBehaviour
 		GameOverRewardTiles item = this.GetItem ("tiles") as GameOverRewardTiles;
 		if (item != null) {
 			item.IsShow = true;
-			item.SetSprite(data.ThingPresent);
+			item.SetSprite(data.TilePresent);
 			item.Show(this.positionCenter, this.positionsForPrizes[idPosition]); 
 			yield return new WaitForSeconds (this.timeIntervalShowPrize);
 		}

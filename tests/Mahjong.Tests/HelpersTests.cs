@@ -30,4 +30,20 @@ public class HelpersTests
         Assert.Equal(Enumerable.Range(0, 50), shuffled.OrderBy(x => x));
         Assert.Equal(new[] { 7, 7, 7 }, Utils.CreateArray(3, 7));
     }
+
+    // Each of the 6 orders of 3 items comes up about 10000 times in 60000 shuffles (a fixed seed,
+    // bounds far beyond chance); a swap with any index would give some 8900 or 11100 times.
+    [Fact]
+    public void UtilsShuffleGivesEveryOrderAlike()
+    {
+        Utils.RandomValue = new System.Random(1);
+        var arrays = Enumerable.Range(0, 60000).Select(i => string.Concat(Utils.ArrayShufle(new[] { 1, 2, 3 })));
+        var lists = Enumerable.Range(0, 60000).Select(i => string.Concat(Utils.ListShufle(Utils.CreateList(1, 2, 3))));
+        foreach (var orders in new[] { arrays.GroupBy(x => x).ToArray(), lists.GroupBy(x => x).ToArray() })
+        {
+            Assert.Equal(6, orders.Length);
+            Assert.All(orders, order => Assert.InRange(order.Count(), 9500, 10500));
+        }
+        Utils.RandomValue = null;
+    }
 }

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
+using Mahjong;
 using Mahjong.Model;
 using UnityEngine;
 using Xunit;
@@ -72,6 +76,19 @@ public class ModelSaveTests
         level.GameOver(90f, 400, 1);
         Reload();
         Assert.Equal(90, ModelState.Games[0][0].BestTime);
+    }
+
+    [Fact]
+    public void TimeTilesJoinKindsGivenAsCounts()
+    {
+        var level = ModelState.Games[0][0];
+        level.Init("2.0,1", new TileTypeCollection(new[] { 2 }));          // kinds 10 and 11, as a room gives them
+        level.Points = Enumerable.Range(0, 6).Select(i => new Point(4 * i, 0, 0)).ToArray();
+        ModelState.Boosters["TileTime"].Add(1);
+        Assert.True(ModelState.Boosters.TrySelect(ModelState.Boosters["TileTime"]));
+        var single = new MahjongSingleManager(level, level.Map);
+        single.Initialization();
+        Assert.Equal(2, single.Field.Tiles.Values.Count(t => t.Type == TileType.TimeTile));
     }
 
     [Fact]
@@ -149,6 +166,38 @@ public class ModelSaveTests
                 AssertIn(columns[prize.BoosterName], stars, prize.CountBooster);
             }
         }
+    }
+
+    // The reading is held before the last line of the table until the test has looked.
+    class HeldReader : StringReader
+    {
+        public readonly ManualResetEventSlim Held = new ManualResetEventSlim(), Go = new ManualResetEventSlim();
+        int lines;
+
+        public HeldReader(string text) : base(text) { }
+
+        public override string ReadLine()
+        {
+            if (++lines == RewardItem.Count * RewardItem.Count)
+            {
+                Held.Set();
+                Go.Wait(5000);
+            }
+            return base.ReadLine();
+        }
+    }
+
+    [Fact]
+    public void PrizeTableIsReadyOnlyOnceFilled()
+    {
+        var reader = new HeldReader(new GameObject("loader").AddComponent<AssetsLoader>().GetRewards().ReadToEnd());
+        ModelState.Reward.Init(reader);
+        Assert.True(reader.Held.Wait(5000));
+        Assert.False(ModelState.Reward.IsInit);
+
+        reader.Go.Set();
+        Assert.True(SpinWait.SpinUntil(() => ModelState.Reward.IsInit, 5000));
+        Assert.NotNull(ModelState.Reward[RewardItem.Count - 1]);
     }
 
     static void AssertIn(int[,] range, int stars, int value)

@@ -181,6 +181,37 @@ public class OnlineTests : IDisposable
         Assert.Equal(75 + 45, ModelState.Values.Coins);
     }
 
+    // The rival leaves while the own game is paused in play or in autoplay: going back shows the
+    // won game over, runs no move, and the switch to the rival's board no longer leaves it.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void MatchEndedDuringAPauseShowsItsGameOverOnce(bool autoplay)
+    {
+        ReachRoom();
+        var game = SceneBuilder.Game();
+        Until(() => SceneBuilder.State(game) == "GamePlay");
+        var own = SceneBuilder.Single(game).Field;
+        foreach (var x in own.Tiles.Values) x.Type = TileType.TilesDict[10];
+        if (autoplay)
+            game.totems[3].GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(autoplay ? "GameAuto" : "GamePlay", SceneBuilder.State(game));
+        game.buttons.ButtonClick("menu");
+        Until(() => game.menu.buttons.All(b => b.enabled));
+        var online = (MahjongOnlineManager)typeof(GameController).GetField("onlineManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        rival.Client.OpCustom("3");
+        Until(() => online.IsGameOver);
+        int count = own.Tiles.Count;
+
+        game.menu.OnButtonClick("continue");
+        Until(() => SceneBuilder.State(game) == "GameOver");
+        game.playersSwitch.ClickRival();
+
+        Assert.Equal("GameOver", SceneBuilder.State(game));
+        Assert.Equal(count, own.Tiles.Count);
+        Assert.Equal(75 + 45, ModelState.Values.Coins);
+    }
+
     WebManager Web()
     {
         ModelState.SceneAwake();

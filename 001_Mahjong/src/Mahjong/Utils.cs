@@ -30,12 +30,12 @@ namespace Mahjong
         public static T[] ArrayShufle<T>(T[] array)
         {
             var random = RandomValue;
-            // Shuffles in place and returns the same reference. Each index swaps with any index,
-            // including itself, so an empty array is returned unchanged and a single element stays
-            // put.
+            // Shuffles in place and returns the same reference. Each index swaps with itself or a
+            // later index, so every order is equally likely; an empty array is returned unchanged
+            // and a single element stays put.
             for (int i = 0; i < array.Length; i++)
             {
-                int j = random.Next(0, array.Length);
+                int j = random.Next(i, array.Length);
                 T buff = array[i];
                 array[i] = array[j];
                 array[j] = buff;
@@ -53,7 +53,7 @@ namespace Mahjong
             {
                 // The list is mutated in place, so callers holding the same list see the new
                 // order.
-                int j = random.Next(0, list.Count);
+                int j = random.Next(i, list.Count);
                 T buff = list[i];
                 list[i] = list[j];
                 list[j] = buff;

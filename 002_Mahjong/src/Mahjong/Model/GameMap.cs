@@ -33,7 +33,7 @@ namespace Mahjong.Model
 
         public bool IsFullAvailable
         {
-            get { return Count > indexLastLevel; }
+            get { return indexLastLevel == Count - 1; }
         }
 
         public int IndexLastLevel

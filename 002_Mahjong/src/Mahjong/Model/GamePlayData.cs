@@ -23,6 +23,7 @@ namespace Mahjong.Model
         /// that pair.
         /// </summary>
         private Dictionary<int, int> historyScore;
+        private Dictionary<int, int> historyPointScore;
         private GameLevel currentLevel;
         private float boosterFactorTime = 1;
         private int scoreBoosterFactor = 1;
@@ -31,6 +32,7 @@ namespace Mahjong.Model
         {
             this.levelData = levelData;
             this.historyScore = new Dictionary<int, int>();
+            this.historyPointScore = new Dictionary<int, int>();
         }
 
         public int IdLevel
@@ -234,13 +236,12 @@ namespace Mahjong.Model
         }
 
         /// <summary>
-        /// Writes into the same dictionary as pair keys, and Add throws if the point's ID is
-        /// already present.
+        /// Kept apart from the pair keys, and Add throws if the point's ID is already present.
         /// </summary>
         public void AddScore(Point point, int value)
         {
             int hash = GetPointID(ref point);
-            this.historyScore.Add(hash, value);
+            this.historyPointScore.Add(hash, value);
         }
 
         public void GameStart()

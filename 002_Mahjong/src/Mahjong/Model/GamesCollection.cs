@@ -176,11 +176,11 @@ namespace Mahjong.Model
         public void OpenNext()
         {
             DebugF.Log("Open next: ", LastLevel.Id);
-            // After the twelfth level, the next map opens only if this one was passed by stars or
-            // bought.
+            // After the twelfth level, the next map opens only if there is one and this one was
+            // passed by stars or bought.
             if (LastLevel.Id == GameMap.Count - 1)
             {
-                if (LastMap.IsPassedByStarOrBuy)
+                if (LastMap.IsPassedByStarOrBuy && indexLastMap < maps.Length - 1)
                 {
                     IndexLastMap++;
                     LastMap.Open();

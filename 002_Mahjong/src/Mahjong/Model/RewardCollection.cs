@@ -49,11 +49,11 @@ namespace Mahjong.Model
 
         void InitInternal(StringReader reader)
         {
-            // The array is assigned before it is filled, so IsInit becomes true while items may
-            // still be null.
-            this.array = new RewardItem[RewardItem.Count];
+            // The array is assigned only once filled, so IsInit stays false until every item is
+            // read, and a short file leaves it unset.
+            RewardItem[] array = new RewardItem[RewardItem.Count];
 
-            for (int itemIndex = 0; itemIndex < this.array.Length; itemIndex++)
+            for (int itemIndex = 0; itemIndex < array.Length; itemIndex++)
             {
                 // Each item takes RewardItem.Count consecutive lines; a short file ends with the
                 // index of the missing line.
@@ -72,6 +72,7 @@ namespace Mahjong.Model
 
                 array[itemIndex] = new RewardItem(itemIndex, curr);
             }
+            this.array = array;
         }
     }
 }

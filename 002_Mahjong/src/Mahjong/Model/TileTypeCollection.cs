@@ -53,7 +53,8 @@ namespace Mahjong.Model
         public TileTypeCollection(int[] arrayTiles)
         {
             // Built immediately with both flags off; setting a flag later forces a rebuild from
-            // initString.
+            // the same counts.
+            this.arrayTiles = arrayTiles;
             this.tileTypeArray = CreateTileTypeArray(arrayTiles);
         }
 
@@ -66,7 +67,7 @@ namespace Mahjong.Model
 
         TileType[] CreateTileTypeArray()
         {
-            var iArray = CreateInitArray(initString);
+            var iArray = arrayTiles ?? CreateInitArray(initString);
             return CreateTileTypeArray(iArray);
         }
 
@@ -141,5 +142,7 @@ namespace Mahjong.Model
         TileType[] tileTypeArray;
 
         string initString;
+
+        int[] arrayTiles;
     }
 }
