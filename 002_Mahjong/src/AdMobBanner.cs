@@ -17,7 +17,7 @@ public class AdMobBanner : MonoBehaviour
     
     void OnDestroy()
     {
-        bannerView.Hide();
+        bannerView.Destroy();
     }
 
     private void RequestBanner()

@@ -37,8 +37,9 @@ public class AvatarLoader : MonoBehaviour  {
 		WWW www = new WWW(loadItem.url);
 		yield return www;
 		
-		if (loadItem.callback != null) 
+		if (loadItem.callback != null && string.IsNullOrEmpty(www.error)) 
 			loadItem.callback(www.texture);
+		www.Dispose();
 
 	}
 }

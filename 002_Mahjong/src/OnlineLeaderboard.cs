@@ -52,6 +52,10 @@ public class OnlineLeaderboard : MonoBehaviour
 		{
 			item.Hide();
 		}
+		foreach(GameObject selector in listSelectors)
+		{
+			selector.SetActive(false);
+		}
 		IsShow = false;
 	}
 

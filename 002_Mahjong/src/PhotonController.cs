@@ -248,6 +248,12 @@ public class PhotonController : MonoBehaviour {
 
         public void Add(int index, string command) {
             if (list.Count > 300) {
+                // Answered commands are never sent again, so they make room for new ones.
+                while (IsUnanswered) indexLastUnanswered++;
+                list.RemoveRange(0, indexLastUnanswered);
+                indexLastUnanswered = 0;
+            }
+            if (list.Count > 300) {
                 Debug.LogError("Error! Otsosi...");
                 return;
             }

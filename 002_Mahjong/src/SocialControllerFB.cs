@@ -21,12 +21,12 @@ public class SocialControllerFB : ViewManager
     }
 
     /// <summary>
-    /// The one button toggles: with a Facebook session it logs out, in every other auth state it
+    /// The one button toggles: bound to Facebook or VK it logs out, in every other auth state it
     /// starts a Facebook login.
     /// </summary>
     public void OnButtonVK(string message)
     {
-        if (Mahjong.Settings.Social.AuthType == AuthType.Facebook)
+        if (Mahjong.Settings.Social.AuthType == AuthType.Facebook || Mahjong.Settings.Social.AuthType == AuthType.Vkontakte)
             ClickLogout();
         else
             ClickLogin();
@@ -356,6 +356,7 @@ public class SocialControllerFB : ViewManager
        
         // The bytes are JPEG even though the upload names the file with a png extension.
         byte[] screenshot = snap.EncodeToJPG();
+        Destroy(snap);
 
         WWWForm wwwForm = new WWWForm();
         wwwForm.AddBinaryData("image", screenshot, "Screenshot.png");
@@ -371,7 +372,7 @@ public class SocialControllerFB : ViewManager
                 {
                     // The photo id from the upload is used to request the picture URL, which
                     // becomes the share image.
-                    FB.API(result.ResultDictionary["id"]+ "/picture?redirect", HttpMethod.GET, res =>
+                    FB.API(result.ResultDictionary["id"]+ "/picture?redirect=false", HttpMethod.GET, res =>
                     {
                         Debug.Log(res.RawResult);
 

@@ -57,6 +57,7 @@ public class UnityAdsComponent : MonoBehaviour, IAdComponent
 
 		Ads.OnClosed += (ad_) =>
 		{
+			Ad = null;
 			// The next ad is requested after each close, before the Show callback runs.
 			StartCoroutine (Load(1));
 

@@ -169,8 +169,9 @@ public class WebManager : MonoBehaviour {
 
         Debug.Log("RESPONSE: \t" + request.www.text);
         if (request.callback != null) {
-			request.callback(true);
+			request.callback(string.IsNullOrEmpty(request.www.error));
 		}
+        request.www.Dispose();
 	}
 
 	void OnDestroy() {

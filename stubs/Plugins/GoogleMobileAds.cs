@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api, AdMob): a banner request loads a blank
-// ad at once (OnAdLoaded); hiding it only says so on the console.
+// ad at once (OnAdLoaded); hiding or destroying it only says so on the console.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -53,6 +53,11 @@ namespace GoogleMobileAds.Api
         public void Hide()
         {
             UnityEngine.Debug.Log("AdMob banner hidden");
+        }
+
+        public void Destroy()
+        {
+            UnityEngine.Debug.Log("AdMob banner destroyed");
         }
     }
 }

@@ -115,6 +115,7 @@ public class GamePauseAdsTests
             game.messageGameOver.OnClickButton("next");
             Assert.True(FramesUntil(() => SceneManager.GetActiveScene().name == "Maps"));
             Assert.Contains("AdMediator interstitial shown and closed", console.ToString());
+            Assert.Contains("AdMob banner destroyed", console.ToString());
         }
         finally
         {
@@ -138,5 +139,7 @@ public class GamePauseAdsTests
         Assert.Equal(2, Single(game).Field.Tiles.Count);
         Assert.NotNull(Single(game).Field.GetHint());
         Assert.Equal(5, ModelState.Totems[2].Count);    // no totem spent
+        Assert.False(ads.unityAds.IsLoaded);            // the ad is used; the next one comes later
+        Assert.True(FramesUntil(() => ads.unityAds.IsLoaded));
     }
 }

@@ -117,6 +117,14 @@ public class OnlineTests : IDisposable
         Assert.Equal("Guest 1", lobby.playerInfo.textName.text);
         Assert.Equal("Guest 1", lobby.leaderboard.listItems.Last().textName.text);
 
+        // Shown again after a hide, the board has only the new show's separators.
+        var board = lobby.leaderboard;
+        var around = (ResponseAround)typeof(OnlineController).GetField("playerAround", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lobby);
+        int separators = board.listSelectors.Count(s => s.activeSelf);
+        board.Hide();
+        board.Show(around.top, around.scores, around.player);
+        Assert.Equal(separators, board.listSelectors.Count(s => s.activeSelf));
+
         ModelState.Values.Coins = 24;
         lobby.OnClickButton("play");
         Assert.Equal("NoMoney", SceneBuilder.State(lobby));
@@ -179,6 +187,27 @@ public class OnlineTests : IDisposable
         Assert.Contains(rival.Got, m => m.StartsWith(first));
         Assert.StartsWith("50|1|room1|1|", rival.Got.Last());
         Assert.Equal(75 + 45, ModelState.Values.Coins);
+    }
+
+    [Fact]
+    public void APlayMadeAfterThreeHundredCommandsIsSentAgainWhenTheConnectionIsBack()
+    {
+        ReachRoom();
+        var game = SceneBuilder.Game();
+        Until(() => SceneBuilder.State(game) == "GamePlay");
+        // 301 hints, each a command that the server answers.
+        ModelState.Totems[1].Count = 301;
+        for (int i = 0; i < 301; i++)
+            game.totems[1].GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        Until(() => rival.Got.Count(m => m.StartsWith("32|")) == 301);
+
+        // The connection drops; the play made before it is back reaches the rival after it.
+        var client = (CustomServer.Client)typeof(PhotonController).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PhotonController.instance);
+        client.Disconnect();
+        var pair = SceneBuilder.Single(game).Field.GetHint();
+        foreach (var x in new[] { pair.TileA, pair.TileB })
+            game.fieldManager.tilesParent.GetComponentsInChildren<TileUnity>().First(u => u.Tile == x).SimpleButton.SendPress();
+        Until(() => rival.Got.Any(m => m.StartsWith("31|")));
     }
 
     WebManager Web()
