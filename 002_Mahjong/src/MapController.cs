@@ -491,7 +491,6 @@ public class MapController : MonoBehaviour
             public Message(MapController mapsController)
             {
                 controller = mapsController;
-                ViewManager.SetBack(0.25f, 0.5f);
                 MessageBox.OnClick += MessageOnClick;
                 MessageBox.OnHidden += MessageOnHidden;
             }
@@ -519,6 +518,7 @@ public class MapController : MonoBehaviour
             public override void OnEnter(string oldState, object args)
             {
                 callback = oldState;
+                ViewManager.SetBack(0.25f, 0.5f);
                 MessageBox.Show();
             }
 
@@ -630,12 +630,12 @@ public class MapController : MonoBehaviour
                         getAll = true;
                         break;
                     }
-
-                    present[i].CountPresent--;
                 }
 
                 if (!getAll)
                 {
+                    for (int i = 0; i < 12; i += 2)
+                        present[i].CountPresent--;
                     SetMap();
                     Model.Values.Coins += present.PrizeCollect;
                     Dashboard.Coins = Model.Values.Coins;

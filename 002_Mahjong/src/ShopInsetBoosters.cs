@@ -38,12 +38,13 @@ public class ShopInsetBoosters : ShopInsetBase
     private void RemovalExcess(int length)
     {
         bool refreshCanvases = false;
-        // Surplus items are removed from the front, and only their click handler is detached; the
-        // removal is then announced once.
+        // Surplus items after the filled ones are detached and destroyed; the removal is then
+        // announced once.
         while (activeItems.Count > length)
         {// удаление лишних элементов
-            activeItems[0].OnClick -= HandleButtonGetClick;
-            activeItems.RemoveAt(0);
+            activeItems[length].OnClick -= HandleButtonGetClick;
+            DestroyImmediate(activeItems[length].gameObject);
+            activeItems.RemoveAt(length);
             refreshCanvases = true;
         }
 

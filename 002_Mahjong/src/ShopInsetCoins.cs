@@ -41,6 +41,7 @@ public class ShopInsetCoins : ShopInsetBase
         while (activeItems.Count > collection.Length)
         {// удаление лишних элементов
             activeItems[0].OnClick -= HandleButtonGetClick;
+            DestroyImmediate(activeItems[0].gameObject);
             activeItems.RemoveAt(0);
             refreshCanvases = true;
         }

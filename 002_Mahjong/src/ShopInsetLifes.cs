@@ -20,8 +20,9 @@ public class ShopInsetLifes : ShopInsetBase
         bool refreshCanvases = false;
         while (activeItems.Count > collection.Length)
         {// удаление лишних элементов
-            activeItems[0].OnClick -= HandleButtonGetClick;
-            activeItems.RemoveAt(0);
+            activeItems[collection.Length].OnClick -= HandleButtonGetClick;
+            DestroyImmediate(activeItems[collection.Length].gameObject);
+            activeItems.RemoveAt(collection.Length);
             refreshCanvases = true;
         }
 
@@ -34,8 +35,7 @@ public class ShopInsetLifes : ShopInsetBase
         {
             if (activeItems.Count <= i)
             {
-                // The clone template is chosen by life type, so each type in the collection needs
-                // an existing item of that type.
+                // The clone template is chosen by life type, else the first item is cloned.
                 activeItems.Add(CreateItem(collection[i].lifeType));
             }
             activeItems[i].Set(collection[i]);
@@ -74,13 +74,13 @@ public class ShopInsetLifes : ShopInsetBase
     }
 
     /// <summary>
-    /// Clones an existing item of the same life type.
+    /// Clones an existing item of the same life type, or the first item given that type.
     /// </summary>
     private ShopLifeViewItem CreateItem(LifeType lifeType)
     {
         if (activeItems.Count == 0) return null;
 
-        ShopLifeViewItem scr = null;
+        ShopLifeViewItem scr = activeItems[0];
 
         foreach (var item in activeItems)
         {
@@ -91,8 +91,9 @@ public class ShopInsetLifes : ShopInsetBase
             }
         }
 
-        // When no item of the type exists the template stays null and the clone call fails.
+        // When no item of the type exists the first item is cloned and given the type.
         var obj = Instantiate(scr);
+        obj.lifeType = lifeType;
         obj.transform.SetParent(scr.transform.parent);
         obj.transform.localScale = Vector3.one;
         obj.OnClick += HandleButtonGetClick;

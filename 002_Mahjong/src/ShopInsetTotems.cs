@@ -39,6 +39,7 @@ public class ShopInsetTotems : ShopInsetBase
         while (activeItems.Count > collection.Length)
         {// удаление лишних элементов
             activeItems[0].OnClick -= HandleButtonGetClick;
+            DestroyImmediate(activeItems[0].gameObject);
             activeItems.RemoveAt(0);
             refreshCanvases = true;
         }

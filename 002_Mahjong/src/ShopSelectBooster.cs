@@ -61,10 +61,10 @@ public class ShopSelectBooster : MonoBehaviour {
 		while(items.Count < count){
 			items.Add(CreateItem());
 		}
-		// Surplus rows are dropped from the front and unsubscribed, but their GameObjects stay in
-		// the scene.
+		// Surplus rows are dropped from the front, unsubscribed and destroyed.
 		while(items.Count > count){
 			items[0].OnClick -= ItemView_OnClick;
+			DestroyImmediate(items[0].gameObject);
 			items.RemoveAt(0);
 		}
 	}

@@ -59,6 +59,7 @@ public class ShopSelectTotem : MonoBehaviour {
 		}
 		while(items.Count > count){
 			items[0].OnClick -= ItemView_OnClick;
+			DestroyImmediate(items[0].gameObject);
 			items.RemoveAt(0);
 		}
 	}

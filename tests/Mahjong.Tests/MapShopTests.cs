@@ -216,6 +216,30 @@ public class MapShopTests
     }
 
     [Fact]
+    public void ShopListsWithMoreSlotsThanOffersShowEachOfferOnceAndDestroyTheRest()
+    {
+        Sizes["activeItems"] = 6; // a shop laid out with six slots in each tab
+        MapController map;
+        try { map = Map(); }
+        finally { Sizes.Remove("activeItems"); }
+        var store = map.storeComponent;
+        var slots = new Component[][] { store.insetTotems.activeItems.ToArray(), store.insetBoosters.activeItems.ToArray(),
+            store.insetCoins.activeItems.ToArray(), store.insetLifes.activeItems.ToArray(),
+            store.selectBox.selectTotem.items.ToArray(), store.selectBox.selectBooster.items.ToArray() };
+
+        map.OnClickButton("totem_store");
+        Frames(60);
+        store.insetTotems.activeItems[0].ButtonGetClick();
+        store.ButtonClick("boosters");
+        store.insetBoosters.activeItems[0].ButtonGetClick();
+        store.ButtonClick("coins");
+        store.ButtonClick("lifes");
+
+        Assert.Equal(new[] { 1, 2, 3, 4 }, store.insetBoosters.activeItems.Select(item => item.Id));
+        Assert.Equal(new[] { 2, 2, 2, 1, 3, 3 }, slots.Select(list => list.Count(slot => slot == null)));
+    }
+
+    [Fact]
     public void ShopSellsLifeRecoveryAndInfinityForCoinsAndTellsWhenCoinsLack()
     {
         var map = Map();
@@ -239,6 +263,19 @@ public class MapShopTests
         Assert.Equal(145, ModelState.Values.Coins);
         Assert.True(store.IsMessageShow);
         Assert.Equal(TextManager.GetString("notMoney"), store.MessageText);
+    }
+
+    [Fact]
+    public void LifeTabWithoutAnInfinitySlotStillShowsEveryOffer()
+    {
+        var map = Map();
+        var lifes = map.storeComponent.insetLifes;
+        lifes.activeItems[2].lifeType = LifeType.AddMax; // a shop laid out with no infinity slot
+
+        map.dashboardComponent.OnButtonAddClick("lifes");
+
+        Assert.Equal(new[] { 0, 1, 2, 3, 4 }, lifes.activeItems.Select(item => item.Id));
+        Assert.Equal(LifeType.Infinity, lifes.activeItems[3].lifeType);
     }
 
     [Fact]
