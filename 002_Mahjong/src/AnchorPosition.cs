@@ -30,11 +30,13 @@ public class AnchorPosition : MonoBehaviour {
 		mHorisontal = anchorHorizontal;
 		node = transform;
 		monitorIsRunning = false;
-		anchorsList = new List<AnchorPosition>();
+		if (anchorsList == null) {
+			anchorsList = new List<AnchorPosition>();
+		}
 	}
 
 	void OnDestroy() {
-		anchorsList = null;
+		anchorsList.Remove(this);
 	}
 
 

@@ -118,7 +118,7 @@ public class EmergenceByAlphaUI : MonoBehaviour
         // this GameObject.
         if (messageShowEnd.Length > 0)
             {
-            (callbackTarget ?? gameObject).SendMessage(messageShowEnd, id == idCoroutine);
+            (callbackTarget != null ? callbackTarget : gameObject).SendMessage(messageShowEnd, id == idCoroutine);
             }
         }
     IEnumerator Hiding()
@@ -135,7 +135,7 @@ public class EmergenceByAlphaUI : MonoBehaviour
             }
         if (messageHideEnd.Length > 0)
             {
-            (callbackTarget ?? gameObject).SendMessage(messageHideEnd, id == idCoroutine);
+            (callbackTarget != null ? callbackTarget : gameObject).SendMessage(messageHideEnd, id == idCoroutine);
             }
         }
     void CanvasesSetColor(float delta)

@@ -61,6 +61,7 @@ public class FieldManager : MonoBehaviour
     {
         // Stops pending show, hide and alignment coroutines before the tiles are reused.
         StopAllCoroutines();
+        busy = false;
         SetField(field, backlight);
         remover.StopAll();
         if (callback != null) callback();
@@ -100,11 +101,11 @@ public class FieldManager : MonoBehaviour
                 else
                 {
                     collectionE.Add(CreateTile());
+                    collectionE[index].IsActive = true;
                 }
             }
             SetTileUnity(collectionE[index], uTile.Value);
             collectionE[index].SetPosition();
-            collectionE[index].Backlight(backlight, maxPoint.Z);
             index++;
         }
         foreach (var uTile in collectionE)
@@ -113,6 +114,10 @@ public class FieldManager : MonoBehaviour
             uTile.IsPlaying = true;
         }
         ComputeSizeCube();
+        foreach (var uTile in collectionE)
+        {
+            uTile.Backlight(backlight, maxPoint.Z);
+        }
         StartCoroutine(SetAlignmentPosition(false));
     }
 
@@ -158,6 +163,7 @@ public class FieldManager : MonoBehaviour
     public void Hide()
     {
         StopAllCoroutines();
+        busy = false;
         selector.Reset();
         StartCoroutine(HideTiles());
     }
@@ -245,7 +251,7 @@ public class FieldManager : MonoBehaviour
             obj.IsActive = true;
             obj.IsPlaying = true;
             obj.SimpleButton.Enabled = true;
-            obj.Backlight(true, maxPoint.Z);
+            obj.Backlight(backlight, maxPoint.Z);
             SetTileUnity(obj, tilesUndo[a]);
             // Placed straight at its field position, with no drop animation.
             obj.Node.localPosition = obj.positionInField;
@@ -544,8 +550,9 @@ public class FieldManager : MonoBehaviour
                 }));
             }
         }
-        // Covers the hide, the half pause and the show of the last tiles.
-        yield return new WaitForSeconds(timeTilesMove * 4f + scrambleTime);
+        // Covers the hide, the half pause and the show of the last tiles, whose delay of
+        // scrambleTime comes before both the hide and the show.
+        yield return new WaitForSeconds(timeTilesMove * 2f + scrambleTime * 2.5f);
         SetBacklight(backlight);
         if (OnScrambled != null) OnScrambled();
     }

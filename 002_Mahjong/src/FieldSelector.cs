@@ -22,6 +22,8 @@ public class FieldSelector : MonoBehaviour
 
     public void Reset()
         {
+        // Ends the undo fades, so a freed sprite taken again is not recoloured or hidden by them.
+        StopAllCoroutines();
         for (int i = 0; i < sprites.Count; i++)
             {
             sprites[i].GetComponent<Renderer>().enabled = false;
@@ -29,7 +31,11 @@ public class FieldSelector : MonoBehaviour
         }
     public void Clear()
         {
-        // sprites[0] is kept as the clone prototype; every clone is destroyed.
+        // sprites[0] is kept as the clone prototype; every clone is destroyed, so no highlight may
+        // still hold one.
+        Reset();
+        spritesClick.Clear();
+        spritesHint.Clear();
         SpriteRenderer go = sprites[0];
         for (int i = 1; i < sprites.Count; i++)
             {

@@ -78,6 +78,7 @@ public class SwitchBoxComponent : MonoBehaviour
 			yield return null;
 		} 
 		while (counterTime < timeSwitch);
+		handle.localPosition = to;
 		if (switchState.Value && lightPoint) lightPoint.SetActive(true);
 
 		busy = false;

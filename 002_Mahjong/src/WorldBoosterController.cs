@@ -122,11 +122,14 @@ public class WorldBoosterController : MonoBehaviour {
 		// moves the box.
 		int id = ++idCoroutine;
 		while (id == idCoroutine && (counterTime += Time.deltaTime) < timeMove) {
-			// Sine ease-in-out from 0 to 1; the loop can end before reaching exactly 1, leaving
-			// the box slightly short of target.
+			// Sine ease-in-out from 0 to 1; the loop can end before reaching exactly 1, so the
+			// target is set after it.
 			float delta = (Mathf.Sin (Mathf.PI * ((counterTime / timeMove) - 0.5f)) + 1) * 0.5f;
 			boosterBox.localPosition = Vector3.Lerp(from, to, delta);
 			yield return null;
+		}
+		if (id == idCoroutine) {
+			boosterBox.localPosition = to;
 		}
 	}
 

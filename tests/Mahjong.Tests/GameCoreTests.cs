@@ -109,6 +109,38 @@ public class GameCoreTests
     }
 
     [Fact]
+    public void HintsAreShownAfterTheSelectorDropsItsClones()
+    {
+        var game = Playing();
+        var selector = game.fieldManager.selector;
+        ClickTotem(game, 1);        // hint: two tiles lit, one of them by a sprite that Clear destroys
+        selector.Clear();
+        Frames(1);
+
+        ClickTotem(game, 1);
+        Assert.Equal(2, selector.sprites.Count(s => s != null && s.GetComponent<Renderer>().enabled));
+    }
+
+    [Fact]
+    public void ABoardSwitchedInDuringTheCameraGlideIsShownWholeAndFitted()
+    {
+        var game = Playing();
+        var column = Single(game).Field.Tiles.Values.Where(t => t.x == 0).ToArray();
+        Click(game, column[0]);
+        Click(game, column[1]);
+        Click(game, column[2]);
+        Click(game, column[3]);     // the left column gone: the camera glides to the new centre
+        Frames(50);
+
+        // As the online game switches to the rival's board: here a board of 28 tiles, x from -2 to 10.
+        var board = Board(Enumerable.Range(0, 28).Select(i => (2 * (i % 7) - 2, 2 * (i / 7), 0, 10)).ToArray());
+        game.fieldManager.SwitchField(board, false, true);
+        Frames(10);
+        Assert.Equal(28, game.fieldManager.tilesParent.GetComponentsInChildren<TileUnity>().Length);
+        Assert.Equal(-1.8f, game.fieldManager.tilesParent.localPosition.x, 3);
+    }
+
+    [Fact]
     public void AutoplayThatWinsEntersTheGameOverOnce()
     {
         var game = Playing();
@@ -147,6 +179,33 @@ public class GameCoreTests
         Assert.Equal(2, field.Tiles.Count);
         Assert.NotNull(field.GetHint());
         Assert.Equal(4, ModelState.Totems[2].Count);
+    }
+
+    [Fact]
+    public void AnchorsKeepToTheScreenEdgeWhileOthersComeAndGo()
+    {
+        new GameObject("Camera", typeof(Camera));
+        var hud = new GameObject("Hud");
+        System.Func<AnchorPosition> anchor = () =>
+        {
+            var a = Child<AnchorPosition>(hud);
+            a.anchorHorizontal = AnchorPosition.AnchorHorizontal.Right;
+            a.anchor = new Vector3(1, 0, 0);
+            return a;
+        };
+        var first = anchor();
+        var gone = anchor();
+        Frames(2);
+        float edge = first.transform.position.x;
+        Assert.NotEqual(0f, edge);
+
+        Object.Destroy(gone.gameObject);
+        var late = anchor();
+        Frames(2);
+        first.transform.position = Vector3.zero;     // moved from outside: snapped back to the edge
+        Frames(2);
+        Assert.Equal(edge, first.transform.position.x, 3);
+        Assert.Equal(edge, late.transform.position.x, 3);
     }
 
     static Field Board(params (int x, int y, int z, int kind)[] tiles)

@@ -42,6 +42,7 @@ public class MapShopTests
         }
         world.positionUp.position = new Vector3(0, 1, 0);
         world.positionDown.position = new Vector3(0, -1, 0);
+        for (int i = 0; i < 5; i++) map.boostersComponent.boosters[i].transform.localPosition = new Vector3(i, 0, 0);   // the booster carousel, one unit apart
         var scroll = new GameObject("Scroll");
         scroll.transform.SetParent(root.transform);
         var scroller = scroll.AddComponent<WorldScrollController>();
@@ -111,6 +112,39 @@ public class MapShopTests
     }
 
     [Fact]
+    public void BoosterChoiceSlidesTheBoxToTheChosenBooster()
+    {
+        var map = Map();
+        map.worldComponent.maps[0].levels[0].OnClick();
+        Frames(60);
+
+        var step = EngineHost.FrameStep;
+        EngineHost.FrameStep = 0.03f;
+        try
+        {
+            map.boostersComponent.BoosterClick(2);
+            Frames(30);
+        }
+        finally { EngineHost.FrameStep = step; }
+        Assert.Equal(-2f, map.boostersComponent.boosterBox.localPosition.x, 3);
+    }
+
+    [Fact]
+    public void HelpOpenedAgainDuringTheCurtainsFadeOutKeepsTheCurtain()
+    {
+        var map = Map();
+        var curtain = map.viewManager.imageBack.gameObject;
+        map.OnClickButton("help");
+        Frames(60);
+        EngineHost.KeysDown.Add(KeyCode.Escape);
+        Frames(5);
+
+        map.OnClickButton("help");
+        Frames(60);
+        Assert.True(curtain.activeSelf);
+    }
+
+    [Fact]
     public void LevelClickWithoutLivesShowsTheNoLivesMessage()
     {
         var map = Map();
@@ -175,6 +209,20 @@ public class MapShopTests
         Assert.Equal(250 + ModelState.Games[0].PrizeCollect, ModelState.Values.Coins);
         Assert.Equal((250 + ModelState.Games[0].PrizeCollect).ToString(), map.dashboardComponent.textCoins.text);
         Assert.False(map.presentComponent.buttonCollect.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PresentsAreShownWhenTheirFadesTargetIsGone()
+    {
+        var map = Map();
+        var fade = map.presentComponent.GetComponent<EmergenceByAlphaUI>();
+        fade.callbackTarget = new GameObject("Target");
+        UnityEngine.Object.Destroy(fade.callbackTarget);
+        Frames(1);
+
+        map.OnClickButton("prize_store");
+        Frames(60);
+        Assert.True(map.presentComponent.IsShow);
     }
 
     [Fact]

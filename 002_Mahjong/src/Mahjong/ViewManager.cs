@@ -76,12 +76,17 @@ namespace Mahjong
 			{
 				counterTime += Time.deltaTime;
 				// Linear in alpha; halfway through, a fade from 0 to 1 gives 0.5. It may overshoot
-				// slightly on the last frame.
+				// slightly on the last frame, and the target is set once the loop ends.
 				image.color = new Color(colorFrom.r, colorFrom.g, colorFrom.b, colorFrom.a + (alpha - colorFrom.a) * counterTime / runtime);
 				yield return null;
 			}
 
-            if(alpha == 0)
+            if(id == ids[index])
+            {
+                image.color = new Color(colorFrom.r, colorFrom.g, colorFrom.b, alpha);
+            }
+
+            if(alpha == 0 && id == ids[index])
             {
                 image.gameObject.SetActive(false);
             }

@@ -74,8 +74,8 @@ namespace World
         public void Hide()
         {
             // The canvas stays on during the hide animation and is switched off only in
-            // EmergenceHideEnd.
-            if (IsShow)
+            // EmergenceHideEnd. A panel still fading in is hidden too.
+            if (IsShow || CanvasEnabled)
             {
                 ButtonsEnabled(false);
                 SendMessage("EmergenceHide");
