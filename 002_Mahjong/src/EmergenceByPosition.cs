@@ -45,7 +45,7 @@ public class EmergenceByPosition : MonoBehaviour
         }
         if (message.Length > 0)
         {
-            (callbackTarget ?? gameObject).SendMessage(message, true);
+            (callbackTarget != null ? callbackTarget : gameObject).SendMessage(message, true);
         }
     }
 
