@@ -84,11 +84,10 @@ namespace Mahjong
             if(id == ids[index])
             {
                 image.color = new Color(colorFrom.r, colorFrom.g, colorFrom.b, alpha);
-            }
-
-            if(alpha == 0 && id == ids[index])
-            {
-                image.gameObject.SetActive(false);
+                if(alpha == 0)
+                {
+                    image.gameObject.SetActive(false);
+                }
             }
 
             if(callback != null)
