@@ -198,11 +198,10 @@ public class GameController : MonoBehaviour
         /// </summary>
         public override void OnUpdate(float deltaTime)
         {
-            const float t = 0.25f;
             counterTime += deltaTime;
-            if (counterTime > t)
+            if (counterTime > Settings.View.IntervalAutoplay)
             {
-                counterTime -= t;
+                counterTime -= Settings.View.IntervalAutoplay;
                 Autorun();
             }
             SingleManager.Update(deltaTime);
@@ -320,8 +319,8 @@ public class GameController : MonoBehaviour
             {
                 AdsController.Main.adMob.Show();
             }
-            ViewManager.SetFore(0.5f, 1, null);
-            ViewManager.SwitchScene(IsOnline ? "Online" : "Maps", 0.5f);
+            ViewManager.SetFore(Settings.View.TimeBlackoutSceneSwitching, 1, null);
+            ViewManager.SwitchScene(IsOnline ? "Online" : "Maps", Settings.View.TimeBlackoutSceneSwitching);
         }
     }
 
@@ -512,7 +511,7 @@ public class GameController : MonoBehaviour
             Menu.OnlineState = true;
             // The 25-coin online entry fee is taken when the match starts. Coins are floored at 0
             // rather than refusing entry.
-            Model.Values.Coins -= 25;
+            Model.Values.Coins -= Settings.Values.OnlineBet;
             if (Model.Values.Coins < 0)
             {
                 Model.Values.Coins = 0;
@@ -698,9 +697,9 @@ public class GameController : MonoBehaviour
 
         private void Undo(Totem totem)
         {
-            // Undo needs more than one entry in the move queue. When that doesn't hold, the totem
+            // Undo needs more than one removed tile. When that doesn't hold, the totem
             // is neither spent nor changes state.
-            if (SingleManager.Field.Queue.Count > 1)
+            if (SingleManager.Field.RemovedTiles.Count > 1)
             {
                 totem.Get();
                 TilePair pair = SingleManager.Undo();
@@ -1054,9 +1053,9 @@ public class GameController : MonoBehaviour
         /// <summary>
         /// In online mode, a finished board that loses connection waits in WaitOver.
         /// </summary>
-        private void OnlineManager_OnStateConnect(PhotonStateConnect obj)
+        private void OnlineManager_OnStateConnect(PhotonStateConnect state)
         {
-            if (isActive && (PhotonStateConnect.Ok != obj) && (SingleManager.PlayData.PlayResult & PlayResult.Won) == PlayResult.Won)
+            if (isActive && (PhotonStateConnect.Ok != state) && (SingleManager.PlayData.PlayResult & PlayResult.Won) == PlayResult.Won)
             {
                 ChangeState(WaitOver.Name);
             }
@@ -1124,7 +1123,7 @@ public class GameController : MonoBehaviour
 
         private void Undo(Totem totem)
         {
-            if (SingleManager.Field.Queue.Count > 1)
+            if (SingleManager.Field.RemovedTiles.Count > 1)
             {
                 totem.Get();
                 TilePair pair = SingleManager.Undo();
@@ -1564,19 +1563,19 @@ public class GameController : MonoBehaviour
         /// </summary>
         private void OnResponseHandler(string response)
         {
-            string[] arrStr = response.Split('|');
-            if (arrStr.Length < 2)
+            string[] fields = response.Split('|');
+            if (fields.Length < 2)
             {
                 return;
             }
-            string command = arrStr[0];
-            string sender = arrStr[1];
+            string command = fields[0];
+            string sender = fields[1];
             if (command == ((int)CommandID.TilePlayed).ToString() && sender == "1")  // Play
             {
                 // Plays are applied only when fields 3 and 4 differ.
-                if (arrStr.Length > 4 && arrStr[3] != arrStr[4])
+                if (fields.Length > 4 && fields[3] != fields[4])
                 {
-                    TilePair pair = GetTilePair(OnlineManager.Field, arrStr[2]);
+                    TilePair pair = GetTilePair(OnlineManager.Field, fields[2]);
                     if (pair != null)
                     {
                         OnlineManager.Play(pair);
@@ -1585,9 +1584,9 @@ public class GameController : MonoBehaviour
             }
             if (command == ((int)CommandID.SelectTile).ToString() && sender == "1")  // Totem play
             {
-                if (arrStr.Length > 5 && arrStr[4] != arrStr[5])
+                if (fields.Length > 5 && fields[4] != fields[5])
                 {
-                    switch (arrStr[2])
+                    switch (fields[2])
                     {
                         case "0":   // Undo
                             OnlineManager.Undo();
@@ -1595,7 +1594,7 @@ public class GameController : MonoBehaviour
                         case "1":   // Hint
                             break;
                         case "2":   // Scramble
-                            ResponseScramble(arrStr[3]);
+                            ResponseScramble(fields[3]);
                             break;
                         case "3":   // Auto
                             break;
@@ -1606,23 +1605,23 @@ public class GameController : MonoBehaviour
             }
             else if (command == ((int)CommandID.GameOver).ToString())
             {
-                var my = Room.MyIndex;
-                int other = my == 0 ? 1 : 0;
+                var myIndex = Room.MyIndex;
+                int other = myIndex == 0 ? 1 : 0;
                 int winnerIndex;
                 int winnerScore;
                 int looserScore;
-                if (arrStr.Length < 6
-                    || !int.TryParse(arrStr[3], out winnerIndex)
-                    || !int.TryParse(arrStr[4], out winnerScore)
-                    || !int.TryParse(arrStr[5], out looserScore))
+                if (fields.Length < 6
+                    || !int.TryParse(fields[3], out winnerIndex)
+                    || !int.TryParse(fields[4], out winnerScore)
+                    || !int.TryParse(fields[5], out looserScore))
                 {
                     return;
                 }
-                bool IsWin = my == winnerIndex;
+                bool IsWin = myIndex == winnerIndex;
                 // The loser's shown score is -25, the entry fee. The winner shows the loser's
                 // score value.
-                OnlinePlayerData player = new OnlinePlayerData(Room.UserNames[my], Room.UserAvatars[my], IsWin ? looserScore : -25);
-                OnlinePlayerData rival = new OnlinePlayerData(Room.UserNames[other], Room.UserAvatars[other], !IsWin ? looserScore : -25);
+                OnlinePlayerData player = new OnlinePlayerData(Room.UserNames[myIndex], Room.UserAvatars[myIndex], IsWin ? looserScore : -Settings.Values.OnlineBet);
+                OnlinePlayerData rival = new OnlinePlayerData(Room.UserNames[other], Room.UserAvatars[other], !IsWin ? looserScore : -Settings.Values.OnlineBet);
                 OnlineManager.GameOver(new OnlineOverData(player, rival, winnerScore, looserScore, IsWin));
             }
             else if (command == ((int)CommandID.GameFinish).ToString())
@@ -1633,16 +1632,16 @@ public class GameController : MonoBehaviour
                 int first;
                 int second;
                 // Unlike the other commands, this one reads its two numbers from fields 1 and 2.
-                if (arrStr.Length > 2 && int.TryParse(arrStr[1], out first) && int.TryParse(arrStr[2], out second))
+                if (fields.Length > 2 && int.TryParse(fields[1], out first) && int.TryParse(fields[2], out second))
                 {
                     OnlineManager.Disconnect(first, second);
                 }
             }
         }
 
-        void ResponseScramble(string v)
+        void ResponseScramble(string payload)
         {
-            string[] arr = v.Split(',');
+            string[] arr = payload.Split(',');
             int seed;
             int indexA;
             int indexB;

@@ -269,7 +269,7 @@ public class GameCoreTests
         Assert.Equal(0, single.PlayData.Score);
         Assert.Equal(4, field.Tiles.Count);
         Assert.Same(a, field.Tiles[field.CalcTileIndex(a.GetPoint())]);
-        Assert.Empty(field.Queue);
+        Assert.Empty(field.RemovedTiles);
     }
 
     [Fact]

@@ -18,7 +18,7 @@ namespace Mahjong
         /// <summary>
         /// The removed tiles, the last one on top; Undo takes them back one by one.
         /// </summary>
-        public Stack<Tile> Queue { get; private set; }
+        public Stack<Tile> RemovedTiles { get; private set; }
 
         /// <summary>
         /// The time tiles matched since the last mismatch.
@@ -39,7 +39,7 @@ namespace Mahjong
                 inField[i] = true;
             }
             Tiles = new Dictionary<int, Tile>(tiles.Length);
-            Queue = new Stack<Tile>();
+            RemovedTiles = new Stack<Tile>();
             TimeList = new List<Tile>();
             Refresh();
         }
@@ -149,7 +149,7 @@ namespace Mahjong
         /// </summary>
         public Tile Undo()
         {
-            Tile tile = Queue.Pop();
+            Tile tile = RemovedTiles.Pop();
             inField[tile.id] = true;
             Refresh();
             return tile;
@@ -190,7 +190,7 @@ namespace Mahjong
         void Remove(Tile tile)
         {
             inField[tile.id] = false;
-            Queue.Push(tile);
+            RemovedTiles.Push(tile);
         }
 
         PlayResult Refresh()

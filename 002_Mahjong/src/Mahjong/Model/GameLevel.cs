@@ -28,7 +28,7 @@ namespace Mahjong.Model
         {
             // Computed once and cached, at 2.9 per point (100 points gives 290). While Points is
             // null it returns 300 and caches nothing, so it is computed later once Points is set.
-            get { return travelTime ?? (Points == null ? 300 : (travelTime = (int)((Points.Length * 2.9f)))).Value; }
+            get { return travelTime ?? (Points == null ? 300 : (travelTime = (int)(Points.Length * Settings.Values.FactorTotalTime))).Value; }
         }
 
         public int BestTime
@@ -168,11 +168,11 @@ namespace Mahjong.Model
             switch (stars)
             {
                 case 3:
-                    return baseScore * 0.6f;
+                    return baseScore * Settings.Values.PartScoreForStar3;
                 case 2:
-                    return baseScore * 0.4f;
+                    return baseScore * Settings.Values.PartScoreForStar2;
                 case 1:
-                    return baseScore * 0.2f;
+                    return baseScore * Settings.Values.PartScoreForStar1;
             }
             return 0;
         }
@@ -204,19 +204,19 @@ namespace Mahjong.Model
         /// </summary>
         public void Deserialization(byte[] bytes, int ptr)
         {
-            var test = BitConverter.ToInt32(bytes, ptr);
-            BestTime = test >> 16;
-            maskStars = (test >> 11) & 0x1f;
-            countPresent = (test >> 1) & 0x3ff;
-            isAvailable = (test & 1) > 0;
+            var packedTime = BitConverter.ToInt32(bytes, ptr);
+            BestTime = packedTime >> 16;
+            maskStars = (packedTime >> 11) & 0x1f;
+            countPresent = (packedTime >> 1) & 0x3ff;
+            isAvailable = (packedTime & 1) > 0;
 
-            var right = BitConverter.ToInt32(bytes, ptr + 4);
-            Stars = right & 3;
-            Score = right >> 2;
+            var packedScore = BitConverter.ToInt32(bytes, ptr + 4);
+            Stars = packedScore & 3;
+            Score = packedScore >> 2;
 
-            var rgihtR = BitConverter.ToInt32(bytes, ptr + 8);
-            countPasses = rgihtR >> 10;
-            countFail = rgihtR & 0x3ff;
+            var packedPasses = BitConverter.ToInt32(bytes, ptr + 8);
+            countPasses = packedPasses >> 10;
+            countFail = packedPasses & 0x3ff;
         }
 
         #region GameOver
@@ -232,8 +232,7 @@ namespace Mahjong.Model
 
         public void GameOver(float currentTime, int scoreGame, int starsWin)
         {
-            var timeRounded = Mathf.RoundToInt(currentTime);
-            BestTime = timeRounded;
+            BestTime = Mathf.RoundToInt(currentTime);
             Score = scoreGame;
             Stars = starsWin;
             --countFail;
@@ -297,7 +296,7 @@ namespace Mahjong.Model
             IdMap = gameMap.Id;
             // Level index across all maps, at 12 per map: map 2, level 5 gives Index 29 and Number
             // 30.
-            Index = IdMap * CountBytes + Id;
+            Index = IdMap * GameMap.Count + Id;
             Number = Index + 1;
             random = Utils.RandomValue;
         }

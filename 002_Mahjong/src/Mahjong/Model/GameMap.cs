@@ -112,21 +112,19 @@ namespace Mahjong.Model
         {
             // Header byte 0 is the last open level index (fits in a byte as 0..11); byte 1 holds
             // the flags.
-            var yuo = new byte[2];
+            var header = new byte[HeaderLenght];
 
-            yuo[0] = (byte)indexLastLevel;
-            yuo[1] = (byte)FlagsSnapshot();
+            header[0] = (byte)indexLastLevel;
+            header[1] = (byte)FlagsSnapshot();
 
-            Array.Copy(yuo, 0, bytes, startIndex, GameMap.HeaderLenght);
+            Array.Copy(header, 0, bytes, startIndex, GameMap.HeaderLenght);
 
             startIndex += GameMap.HeaderLenght;
 
             for (int i = 0; i < Count; i++)
             {
-                // Stride uses Count, which only works because Count (12) equals
-                // GameLevel.CountBytes (12).
-                var id = startIndex + i * Count;
-                Array.Copy(levels[i].Serialization(), 0, bytes, id, Count);
+                var offset = startIndex + i * GameLevel.CountBytes;
+                Array.Copy(levels[i].Serialization(), 0, bytes, offset, GameLevel.CountBytes);
             }
         }
 
@@ -137,7 +135,7 @@ namespace Mahjong.Model
             ptr += HeaderLenght;
             for (int i = 0; i < Count; i++)
             {
-                levels[i].Deserialization(buffer, ptr + Count * i);
+                levels[i].Deserialization(buffer, ptr + GameLevel.CountBytes * i);
             }
         }
 
@@ -148,10 +146,10 @@ namespace Mahjong.Model
             return (mapBuy ? 128 : 0) | (IsAvailable ? 64 : 0);
         }
 
-        void FlagsRecovery(int result)
+        void FlagsRecovery(int flags)
         {
-            mapBuy = (result & 128) > 0;
-            IsAvailable = (result & 64) > 0;
+            mapBuy = (flags & 128) > 0;
+            IsAvailable = (flags & 64) > 0;
         }
         #endregion
 

@@ -192,7 +192,7 @@ namespace Mahjong.Model
             get
             {
                 float timeWin = 1 - (counterTime / levelData.TravelTime);
-                return timeWin > 0.7f ? 10 : timeWin > 0.35f ? 5 : timeWin > 0.05f ? 3 : 1;
+                return timeWin > Settings.Values.TimePosiotionStar3 ? Settings.Values.FactorPlayWithStars3 : timeWin > Settings.Values.TimePosiotionStar2 ? Settings.Values.FactorPlayWithStars2 : timeWin > Settings.Values.TimePosiotionStar1 ? Settings.Values.FactorPlayWithStars1 : Settings.Values.FactorPlayWithStars0;
             }
         }
 
@@ -294,13 +294,13 @@ namespace Mahjong.Model
         /// </summary>
         public void Run(Tile tileA, Tile tileB, int countTileInField)
         {
-            int pair = GetPairKey(tileA, tileB);
+            int pairKey = GetPairKey(tileA, tileB);
             int value = 2 * TimerPositionFactor * scoreBoosterFactor * levelData.Factor;
-            this.historyScore[pair] = value;
+            this.historyScore[pairKey] = value;
             score += value;
             // Completion is the share of the level's points already cleared: 30 tiles left of 120
             // gives 0.75.
-            completionLevel = 1f - (float)countTileInField / (float)levelData.Points.Length;
+            completionLevel = 1f - (float)countTileInField / levelData.Points.Length;
         }
 
         private int GetPointID(ref Point point)

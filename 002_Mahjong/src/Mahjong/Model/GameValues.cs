@@ -141,7 +141,7 @@ namespace Mahjong.Model
         /// </summary>
         public void Recovery(string base64string)
         {
-            if (totemsInit == false)
+            if (valuesInit == false)
             {
                 if (base64string.Length > 0)
                 {
@@ -162,7 +162,7 @@ namespace Mahjong.Model
                     timeInfinityA = fields[8];
                     timeInfinityB = fields[9];
                 }
-                totemsInit = true;
+                valuesInit = true;
             }
         }
 
@@ -230,7 +230,7 @@ namespace Mahjong.Model
         bool music;
         bool sound;
 
-        bool totemsInit;
+        bool valuesInit;
 
         int scoreSafe;
         int coinsSafe;

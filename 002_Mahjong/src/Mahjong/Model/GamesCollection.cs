@@ -74,22 +74,22 @@ namespace Mahjong.Model
         {
             if (!initCollection)
             {
-                int iterator = 0;
-                int mIt = 0, lIt = 0;
+                int levelsRead = 0;
+                int mapIndex = 0, levelIndex = 0;
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
                     if (line.Length == 0 || line[0] == '#')
                         continue;
-                    var lArray = line.Split(';');
-                    maps[mIt][lIt].Init(lArray[1], //$ Settings Level
-                                        new TileTypeCollection(lArray[0]));
+                    var parts = line.Split(';');
+                    maps[mapIndex][levelIndex].Init(parts[1], //$ Settings Level
+                                        new TileTypeCollection(parts[0]));
 
-                    if (++iterator >= GamesCollection.CountLevels)
+                    if (++levelsRead >= GamesCollection.CountLevels)
                         break;
-                    if (++lIt >= GameMap.Count)
+                    if (++levelIndex >= GameMap.Count)
                     {
-                        lIt = 0; mIt++;
+                        levelIndex = 0; mapIndex++;
                     }
                 }
                 initCollection = true;
@@ -100,7 +100,7 @@ namespace Mahjong.Model
         {
             if (!recoveryCollections)
             {
-                int indexPressedMap = 0;
+                int savedIndexLastMap = 0;
 
                 // No save opens the first map and its first level.
                 if (recoveryString == null || recoveryString.Length == 0)
@@ -110,24 +110,24 @@ namespace Mahjong.Model
                 else
                 {
                     #region Recovery
-                    byte[] doFromBase64String = Convert.FromBase64String(recoveryString);
+                    byte[] bytes = Convert.FromBase64String(recoveryString);
 
                     // Saved maps counted from the length. Three maps give 2 + 3 * 146 = 440 bytes,
                     // and any other remainder is rejected.
-                    int countEnds = (doFromBase64String.Length - HeaderLenght) / GameMap.CountBytes;
+                    int savedMapCount = (bytes.Length - HeaderLenght) / GameMap.CountBytes;
 
-                    indexPressedMap = doFromBase64String[0];
-                    if (doFromBase64String.Length != countEnds * GameMap.CountBytes + HeaderLenght)
+                    savedIndexLastMap = bytes[0];
+                    if (bytes.Length != savedMapCount * GameMap.CountBytes + HeaderLenght)
                         throw new Exception("Invalid deserialization data.");
 
-                    for (int i = 0; i < countEnds; i++)
+                    for (int i = 0; i < savedMapCount; i++)
                     {
-                        maps[i].Deserialization(doFromBase64String, HeaderLenght + i * GameMap.CountBytes);
+                        maps[i].Deserialization(bytes, HeaderLenght + i * GameMap.CountBytes);
                     }
                     #endregion
                 }
                 // Clamped to a valid map index.
-                IndexLastMap = indexPressedMap;
+                IndexLastMap = savedIndexLastMap;
                 recoveryCollections = true;
             }
         }
@@ -136,23 +136,22 @@ namespace Mahjong.Model
         {
             // Saves maps up to the last open one, extended to include the furthest bought map
             // beyond it.
-            var plusOpenMap = indexLastMap + 1;
+            var countSavedMaps = indexLastMap + 1;
             for (int i = indexLastMap + 1; i < maps.Length; i++)
             {
                 if (maps[i].MapBuy)
                 {
-                    plusOpenMap = i + 1;
+                    countSavedMaps = i + 1;
                 }
             }
 
-            var serializeLenght = GameMap.CountBytes * plusOpenMap + HeaderLenght;
+            var serializeLenght = GameMap.CountBytes * countSavedMaps + HeaderLenght;
             var result = new byte[serializeLenght];
             result[0] = (byte)indexLastMap;
 
-            for (int i = 0; i < plusOpenMap; i++)
+            for (int i = 0; i < countSavedMaps; i++)
             {
-                int j = HeaderLenght + i * GameMap.CountBytes;
-                maps[i].Serialization(result, j);
+                maps[i].Serialization(result, HeaderLenght + i * GameMap.CountBytes);
             }
             return Convert.ToBase64String(result);
         }
@@ -168,7 +167,7 @@ namespace Mahjong.Model
 
             CurrentMap = maps[indexMap];
             // The level index is reduced modulo 12 to a slot within the map.
-            CurrentLevel = CurrentMap[indexLevel % 12];
+            CurrentLevel = CurrentMap[indexLevel % GameMap.Count];
         }
 
         #region ProcessOpening

@@ -8,13 +8,13 @@ namespace Mahjong.Model
     {
         public int Length
         {
-            get { return coins.Length; }
+            get { return lifes.Length; }
         }
 
         public Life this[int index]
         {
-            get { return coins[index]; }
-            private set { coins[index] = value; }
+            get { return lifes[index]; }
+            private set { lifes[index] = value; }
         }
 
         public Life this[string key]
@@ -23,14 +23,14 @@ namespace Mahjong.Model
             {
                 int index = FindItemByName(key);
                 if (index < 0) return null;
-                return coins[index];
+                return lifes[index];
             }
         }
 
         public int SelectIndex
         { get { return selectIndex; } set { selectIndex = value; } }
 
-        public Life Select { get { return coins[selectIndex]; } }
+        public Life Select { get { return lifes[selectIndex]; } }
 
         int selectIndex;
 
@@ -49,34 +49,34 @@ namespace Mahjong.Model
             return recovery;
         }
 
-        public Life GetCoin(int coinID)
+        public Life GetLife(int lifeID)
         {
-            for (int i = 0; i < coins.Length; i++)
+            for (int i = 0; i < lifes.Length; i++)
             {
-                if (coins[i].id == coinID)
-                    return coins[i];
+                if (lifes[i].id == lifeID)
+                    return lifes[i];
             }
             return null;
         }
 
-        public int FindCoinByValue(int value)
+        public int FindLifeByPriceValue(int priceValue)
         {
-            for (int i = 0; i < coins.Length; i++)
+            for (int i = 0; i < lifes.Length; i++)
             {
-                if (coins[i].priceValue == value)
+                if (lifes[i].priceValue == priceValue)
                     return i;
             }
             return -1;
         }
 
         /// <summary>
-        /// Matches on priceCount, not on key; returns the first match or -1.
+        /// Returns the first match or -1.
         /// </summary>
-        public int FindCoinByKey(int key)
+        public int FindLifeByPriceCount(int priceCount)
         {
-            for (int i = 0; i < coins.Length; i++)
+            for (int i = 0; i < lifes.Length; i++)
             {
-                if (coins[i].priceCount == key)
+                if (lifes[i].priceCount == priceCount)
                     return i;
             }
             return -1;
@@ -87,9 +87,9 @@ namespace Mahjong.Model
         /// </summary>
         public int FindItemByName(string key)
         {
-            for (int i = 0; i < coins.Length; i++)
+            for (int i = 0; i < lifes.Length; i++)
             {
-                if (coins[i].codeName == key)
+                if (lifes[i].codeName == key)
                     return i;
             }
             return -1;
@@ -98,8 +98,8 @@ namespace Mahjong.Model
         #region Construct
         public const string KeyForSave = "snapshot_for_boosters";
         public const bool SecureDate = true;
-        //base data coin
-        Life[] coins = new Life[]
+        //base data life
+        Life[] lifes = new Life[]
         {
 
             new Life(0 ,     null                          , "recoveryLifes"   ,LifeType.Recovery  , 1 , 5     ),

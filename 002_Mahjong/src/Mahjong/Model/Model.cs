@@ -39,8 +39,8 @@ namespace Mahjong.Model
 				{
 					Model.Totems.Recovery(GameSaveData.GetSecure(TotemsCollection.KeyForSave, string.Empty));
 					Model.Boosters.Recovery(GameSaveData.GetSecure("snapshot_for_boosters", string.Empty));
-					Model.Games.Recovery(GameSaveData.GetSecure("snapshot_for_levels", string.Empty));
-					Model.Values.Recovery(GameSaveData.GetSecure("snapshot_for_gameSetting", string.Empty));
+					Model.Games.Recovery(GameSaveData.GetSecure(GamesCollection.KeyForSave, string.Empty));
+					Model.Values.Recovery(GameSaveData.GetSecure(GameValues.KeyForSave, string.Empty));
 				}
 				catch (Exception e)
 				{
@@ -59,8 +59,8 @@ namespace Mahjong.Model
 			{
 				Model.Totems.Recovery(GameSaveData.GetSecure(TotemsCollection.KeyForSave + "_reseve", string.Empty));
 				Model.Boosters.Recovery(GameSaveData.GetSecure("snapshot_for_boosters" + "_reseve", string.Empty));
-				Model.Games.Recovery(GameSaveData.GetSecure("snapshot_for_levels" + "_reseve", string.Empty));
-				Model.Values.Recovery(GameSaveData.GetSecure("snapshot_for_gameSetting" + "_reseve", string.Empty));
+				Model.Games.Recovery(GameSaveData.GetSecure(GamesCollection.KeyForSave + "_reseve", string.Empty));
+				Model.Values.Recovery(GameSaveData.GetSecure(GameValues.KeyForSave + "_reseve", string.Empty));
 			}
 			catch (Exception e)
 			{
@@ -89,18 +89,18 @@ namespace Mahjong.Model
 		{
 			// Backs up the previous saves before overwriting them, so a failed load next time can
 			// use the last good copy.
-			ReserveCopy(TotemsCollection.KeyForSave, "snapshot_for_boosters", "snapshot_for_levels", "snapshot_for_gameSetting");
+			ReserveCopy(TotemsCollection.KeyForSave, "snapshot_for_boosters", GamesCollection.KeyForSave, GameValues.KeyForSave);
 
 			GameSaveData.SetSecure(TotemsCollection.KeyForSave, Model.Totems.Snapshot());
 			GameSaveData.SetSecure("snapshot_for_boosters", Model.Boosters.Snapshot());
-			GameSaveData.SetSecure("snapshot_for_levels", Model.Games.Snapshot());
-			GameSaveData.SetSecure("snapshot_for_gameSetting", Model.Values.Snapshot());
+			GameSaveData.SetSecure(GamesCollection.KeyForSave, Model.Games.Snapshot());
+			GameSaveData.SetSecure(GameValues.KeyForSave, Model.Values.Snapshot());
 		}
 
-		static void ReserveCopy(params string[] k)
+		static void ReserveCopy(params string[] keys)
 		{
-			for (int i = 0; i < k.Length; i++)
-				PlayerPrefs.SetString(k[i] + "_reseve", PlayerPrefs.GetString(k[i], string.Empty));
+			for (int i = 0; i < keys.Length; i++)
+				PlayerPrefs.SetString(keys[i] + "_reseve", PlayerPrefs.GetString(keys[i], string.Empty));
 		}
 
         /// <summary>
@@ -117,34 +117,34 @@ namespace Mahjong.Model
                 Values.Coins, Values.Score, Values.XP, Values.Lives, // snapshot for GameValues
                 Values.SyncId, Games.LastMap.Id, Games.LastLevel.Id // snapshot for GamesCollection
             };
-            int[] values1 = new int[Totems.Length];
-            int[] values2 = new int[Boosters.Length];
-            for (int i = 0; i < values1.Length; i++)
-                values1[i] = Totems[i].id << 25 | Totems[i].Count << 1 | (Totems[i].Enable ? 1 : 0);
+            int[] totemValues = new int[Totems.Length];
+            int[] boosterValues = new int[Boosters.Length];
+            for (int i = 0; i < totemValues.Length; i++)
+                totemValues[i] = Totems[i].id << 25 | Totems[i].Count << 1 | (Totems[i].Enable ? 1 : 0);
 
-            for (int k = 0; k < values2.Length; k++)
-                values2[k] = Boosters[k].id << 25 | Boosters[k].Count << 1 | (Boosters[k].Enable ? 1 : 0);
+            for (int k = 0; k < boosterValues.Length; k++)
+                boosterValues[k] = Boosters[k].id << 25 | Boosters[k].Count << 1 | (Boosters[k].Enable ? 1 : 0);
 
-            int[] values3 = new int[]
+            int[] counters = new int[]
             {
                 Values.CountWon, Values.CountLose
             };
 
             // The buffer has one spare byte per block, and the length byte written by Copy is
             // array bytes + 1, matching the +1 in each start step.
-            byte[] bytes = new byte[(paramsValue.Length + values1.Length + values2.Length + values3.Length) * 4 + 4];
+            byte[] bytes = new byte[(paramsValue.Length + totemValues.Length + boosterValues.Length + counters.Length) * 4 + 4];
             int start = 0;
 
             Copy(bytes, start, paramsValue);
             start += paramsValue.Length * sizeof(int) + 1;
 
-            Copy(bytes, start, values1);
-            start += values1.Length * sizeof(int) + 1;
+            Copy(bytes, start, totemValues);
+            start += totemValues.Length * sizeof(int) + 1;
 
-            Copy(bytes, start, values2);
-            start += values2.Length * sizeof(int) + 1;
+            Copy(bytes, start, boosterValues);
+            start += boosterValues.Length * sizeof(int) + 1;
 
-            Copy(bytes, start, values3);
+            Copy(bytes, start, counters);
 
             return Convert.ToBase64String(bytes);
         }
@@ -166,19 +166,19 @@ namespace Mahjong.Model
             Games.OpenUpTo(paramsValue[5], paramsValue[6]);
             start += paramsValue.Length * sizeof(int) + 1;
 
-            int[] values1 = Internal_ArrayByteToInt32(bytes, start);
-            for (int i = 0; i < values1.Length; i++)
-                SetTotem(values1[i]);
-            start += values1.Length * sizeof(int) + 1;
+            int[] totemValues = Internal_ArrayByteToInt32(bytes, start);
+            for (int i = 0; i < totemValues.Length; i++)
+                SetTotem(totemValues[i]);
+            start += totemValues.Length * sizeof(int) + 1;
 
-            int[] values2 = Internal_ArrayByteToInt32(bytes, start);
-            for (int k = 0; k < values2.Length; k++)
-                SetBooster(values2[k]);
-            start += values2.Length * sizeof(int) + 1;
+            int[] boosterValues = Internal_ArrayByteToInt32(bytes, start);
+            for (int k = 0; k < boosterValues.Length; k++)
+                SetBooster(boosterValues[k]);
+            start += boosterValues.Length * sizeof(int) + 1;
 
-            int[] values3 = Internal_ArrayByteToInt32(bytes, start);
-            Values.CountWon = values3[0];
-            Values.CountLose = values3[1];
+            int[] counters = Internal_ArrayByteToInt32(bytes, start);
+            Values.CountWon = counters[0];
+            Values.CountLose = counters[1];
         }
 
         private static void SetBooster(int value)

@@ -103,40 +103,40 @@ namespace Mahjong.Model
         /// </summary>
         void SelectBooster(RewardItem reward, int stars)
         {
-            List<int> booster = new List<int>(4);
-            List<int[,]> list = new List<int[,]>(4);
+            List<int> boosterIds = new List<int>(4);
+            List<int[,]> ranges = new List<int[,]>(4);
 
             if (reward.goldTiles[stars, 1] > 0)
             {
-                booster.Add(Model.Boosters.GetBooster(BoosterType.TileGold).id);
-                list.Add(reward.goldTiles);
+                boosterIds.Add(Model.Boosters.GetBooster(BoosterType.TileGold).id);
+                ranges.Add(reward.goldTiles);
             }
 
             if (reward.timeTiles[stars, 1] > 0)
             {
-                booster.Add(Model.Boosters.GetBooster(BoosterType.TileTime).id);
-                list.Add(reward.timeTiles);
+                boosterIds.Add(Model.Boosters.GetBooster(BoosterType.TileTime).id);
+                ranges.Add(reward.timeTiles);
             }
 
             if (reward.factorScore[stars, 1] > 0)
             {
-                booster.Add(Model.Boosters.GetBooster(BoosterType.FactorScore).id);
-                list.Add(reward.factorScore);
+                boosterIds.Add(Model.Boosters.GetBooster(BoosterType.FactorScore).id);
+                ranges.Add(reward.factorScore);
             }
 
             if (reward.factorXP[stars, 1] > 0)
             {
-                booster.Add(Model.Boosters.GetBooster(BoosterType.FactorXP).id);
-                list.Add(reward.factorXP);
+                boosterIds.Add(Model.Boosters.GetBooster(BoosterType.FactorXP).id);
+                ranges.Add(reward.factorXP);
             }
 
-            if (booster.Count > 0)
+            if (boosterIds.Count > 0)
             {
                 // Next() is never negative, so the modulo is a valid index.
-                int i = random.Next() % booster.Count;
+                int i = random.Next() % boosterIds.Count;
 
-                boosterName = Model.Boosters.GetBooster(booster[i]).codeName;
-                countBooster = random.Next(list[i][stars, 0], list[i][stars, 1]);
+                boosterName = Model.Boosters.GetBooster(boosterIds[i]).codeName;
+                countBooster = random.Next(ranges[i][stars, 0], ranges[i][stars, 1]);
             }
         }
 
@@ -146,46 +146,46 @@ namespace Mahjong.Model
         /// </summary>
         void SelectTotem(RewardItem reward, int stars)
         {
-            List<int> totem = new List<int>(4);
-            List<int[,]> list = new List<int[,]>(4);
+            List<int> totemIds = new List<int>(4);
+            List<int[,]> ranges = new List<int[,]>(4);
 
             if (reward.auto[stars, 1] > 0)
             {
-                totem.Add(Model.Totems.GetTotem(TotemType.Autorun).id);
-                list.Add(reward.auto);
+                totemIds.Add(Model.Totems.GetTotem(TotemType.Autorun).id);
+                ranges.Add(reward.auto);
             }
 
             if (reward.scramble[stars, 1] > 0)
             {
-                totem.Add(Model.Totems.GetTotem(TotemType.Scramble).id);
-                list.Add(reward.scramble);
+                totemIds.Add(Model.Totems.GetTotem(TotemType.Scramble).id);
+                ranges.Add(reward.scramble);
             }
 
             if (reward.hint[stars, 1] > 0)
             {
-                totem.Add(Model.Totems.GetTotem(TotemType.Hint).id);
-                list.Add(reward.hint);
+                totemIds.Add(Model.Totems.GetTotem(TotemType.Hint).id);
+                ranges.Add(reward.hint);
             }
 
             if (reward.undo[stars, 1] > 0)
             {
-                totem.Add(Model.Totems.GetTotem(TotemType.Undo).id);
-                list.Add(reward.undo);
+                totemIds.Add(Model.Totems.GetTotem(TotemType.Undo).id);
+                ranges.Add(reward.undo);
             }
 
-            if (totem.Count > 0)
+            if (totemIds.Count > 0)
             {
-                int i = random.Next() % totem.Count;
+                int i = random.Next() % totemIds.Count;
 
-                totemName = Model.Totems.GetTotem(totem[i]).codeName;
-                countTotem = random.Next(list[i][stars, 0], list[i][stars, 1]);
+                totemName = Model.Totems.GetTotem(totemIds[i]).codeName;
+                countTotem = random.Next(ranges[i][stars, 0], ranges[i][stars, 1]);
             }
         }
 
         /// <summary>
         /// Chance in percent: 0 or less never passes, 100 or more always passes.
         /// </summary>
-        bool P(int percent)
+        bool Chance(int percent)
 		{
 			if (percent >= 100)
 				return true;
@@ -202,8 +202,8 @@ namespace Mahjong.Model
 			{
 				switch (stars)
 				{
-					case 1: return P(20);
-					case 2: return P(40);
+					case 1: return Chance(20);
+					case 2: return Chance(40);
 					case 3: return true;
 					default: return false;
 				}

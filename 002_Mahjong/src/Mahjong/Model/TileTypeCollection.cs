@@ -67,25 +67,24 @@ namespace Mahjong.Model
 
         TileType[] CreateTileTypeArray()
         {
-            var iArray = arrayTiles ?? CreateInitArray(initString);
-            return CreateTileTypeArray(iArray);
+            var tileCounts = arrayTiles ?? CreateInitArray(initString);
+            return CreateTileTypeArray(tileCounts);
         }
 
-        TileType[] CreateTileTypeArray(int[] arrayInit)
+        TileType[] CreateTileTypeArray(int[] tileCounts)
         {
             var list = new List<TileType>(TileType.TilesDict.Count);
 
-            for (int i = 0; i < arrayInit.Length; i++)
+            for (int i = 0; i < tileCounts.Length; i++)
             {
                 int countTilesOfValue;
                 // Entry i with count n adds ids (i+1)*10 + 0..n-1. "3,0,2" gives 10, 11, 12, 30,
                 // 31; a count with no matching id throws.
-                if ((countTilesOfValue = arrayInit[i]) <= 0)
+                if ((countTilesOfValue = tileCounts[i]) <= 0)
                     continue;
                 for (int k = 0; k < countTilesOfValue; ++k)
                 {
-                    var tile = TileType.TilesDict[(i + 1) * 10 + k];
-                    list.Add(tile);
+                    list.Add(TileType.TilesDict[(i + 1) * 10 + k]);
                 }
             }
 
@@ -99,11 +98,11 @@ namespace Mahjong.Model
 
         int[] CreateInitArray(string initString)
         {
-            var globalStringInitArray = initString.Split(',');
-            var result = new int[globalStringInitArray.Length];
-            for (int i = 0; i < globalStringInitArray.Length; i++)
+            var parts = initString.Split(',');
+            var result = new int[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
             {
-                result[i] = int.Parse(globalStringInitArray[i]);
+                result[i] = int.Parse(parts[i]);
             }
             return result;
         }

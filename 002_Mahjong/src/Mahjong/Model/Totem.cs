@@ -92,8 +92,7 @@ namespace Mahjong.Model
         /// </summary>
         public int Snapshot()
         {
-            int v = Count << 8 | (enable ? 1 : 0);
-            return v;
+            return Count << 8 | (enable ? 1 : 0);
         }
 
         public void Recovery(int snapshot)

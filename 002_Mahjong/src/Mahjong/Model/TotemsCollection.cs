@@ -63,10 +63,10 @@ namespace Mahjong.Model
             {
                 if (base64string.Length > 0)
                 {
-                    int[] needTotemsCount = UtilsLibrary.Tools.Convert.ArrayByteToInt(Convert.FromBase64String(base64string));
+                    int[] snapshots = UtilsLibrary.Tools.Convert.ArrayByteToInt(Convert.FromBase64String(base64string));
 
-                    for (int i = 0; i < needTotemsCount.Length && i < totems.Length; i++)
-                        totems[i].Recovery(needTotemsCount[i]);
+                    for (int i = 0; i < snapshots.Length && i < totems.Length; i++)
+                        totems[i].Recovery(snapshots[i]);
                 }
 
                 totemsInit = true;
