@@ -56,7 +56,7 @@ public class AnchorPosition : MonoBehaviour {
 			if (monitorCameraSize) {
 				StartCoroutine(MonitorCameraSize());
 			}
-			StartCoroutine(MonitorCameraS_ize());
+			StartCoroutine(MonitorPosition());
 		}
 	}
 
@@ -64,7 +64,7 @@ public class AnchorPosition : MonoBehaviour {
 	/// Re-applies the anchor whenever this object moves, so an outside move is snapped back to the
 	/// edge on the next frame.
 	/// </summary>
-	IEnumerator MonitorCameraS_ize() {
+	IEnumerator MonitorPosition() {
 		Vector3 v = transform.position;
 		while (true) {
 			yield return null;
@@ -93,9 +93,9 @@ public class AnchorPosition : MonoBehaviour {
 
 			// The stored size starts at zero, so the first frame always triggers a refresh.
 			if (width != Screen.width || height != Screen.height) {
-				int _width = width = Screen.width;
-				int _height = height = Screen.height;
-				RefreshAnchor(_width, _height);
+				width = Screen.width;
+				height = Screen.height;
+				RefreshAnchor(width, height);
 			}
 		}
 	}

@@ -22,7 +22,7 @@ public class AssetsLoader : MonoBehaviour
         
         StringReader reader = new StringReader(text.text);
         
-        List<Point> ps = new List<Point>(150);
+        List<Point> points = new List<Point>(150);
         
         string line;
         while ((line = reader.ReadLine()) != null) {
@@ -31,12 +31,12 @@ public class AssetsLoader : MonoBehaviour
                 continue;
             var tile = line.Split(' ');
             // Fewer than three fields or a non-integer field throws.
-            ps.Add(new Point(int.Parse(tile[0]), int.Parse(tile[1]), int.Parse(tile[2])));
+            points.Add(new Point(int.Parse(tile[0]), int.Parse(tile[1]), int.Parse(tile[2])));
         }
         // Tiles are matched in pairs, so an odd count is rejected.
-        if (ps.Count % 2 != 0)
+        if (points.Count % 2 != 0)
             throw new Exception("Invalid odd tile count!");
-        return ps.ToArray();
+        return points.ToArray();
     }
 
     /// <summary>
@@ -76,13 +76,11 @@ public class AssetsLoader : MonoBehaviour
 
     public TextAsset GetText(string path)
     {
-        UnityEngine.Object text = UnityEngine.Resources.Load(path, typeof(TextAsset));
-        return text as TextAsset;
+        return UnityEngine.Resources.Load(path, typeof(TextAsset)) as TextAsset;
     }
 
     public Texture GetTexture(string path)
     {
-        UnityEngine.Object text = UnityEngine.Resources.Load(path, typeof(Texture));
-        return text as Texture;
+        return UnityEngine.Resources.Load(path, typeof(Texture)) as Texture;
     }
 }

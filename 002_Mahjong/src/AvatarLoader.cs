@@ -17,10 +17,7 @@ public class AvatarLoader : MonoBehaviour  {
 	static Queue<LoadItem> queueLoader = new Queue<LoadItem>();
 
 	public static void GetAvatar(string avatarURL, Action<Texture2D> callback) {
-		string hashSting;
-		hashSting = string.Empty;
-		
-		queueLoader.Enqueue(new LoadItem(){hash = hashSting, url = avatarURL, callback = callback});
+		queueLoader.Enqueue(new LoadItem(){hash = string.Empty, url = avatarURL, callback = callback});
 	}
 	
 	public static Sprite CreateSprite(Texture2D texture) {

@@ -138,10 +138,10 @@ public class EmergenceByAlphaUI : MonoBehaviour
             (callbackTarget != null ? callbackTarget : gameObject).SendMessage(messageHideEnd, id == idCoroutine);
             }
         }
-    void CanvasesSetColor(float delta)
+    void CanvasesSetColor(float progress)
         {
         // The exponent shapes the curve: exponent 2 at state 0.5 gives alpha 0.25.
-        float value = Mathf.Pow(delta, exponentiation);
+        float value = Mathf.Pow(progress, exponentiation);
         for (int i = 0; i < canvases.Length; i++)
             {
             canvases[i].SetAlpha(value);

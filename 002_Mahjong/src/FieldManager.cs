@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Active tiles live in collectionE and pooled ones in collectionUnactive; tiles move between the
+/// Active tiles live in collectionActive and pooled ones in collectionUnactive; tiles move between the
 /// lists instead of being destroyed.
 /// </summary>
 public class FieldManager : MonoBehaviour
@@ -29,7 +29,7 @@ public class FieldManager : MonoBehaviour
     public event Action OnShowed, OnHidden, OnScrambled;
     public event Action<Mahjong.Tile> OnClick;
 
-    List<TileUnity> collectionE, collectionUnactive;
+    List<TileUnity> collectionActive, collectionUnactive;
     bool backlight;
 
     /// <summary>
@@ -84,15 +84,15 @@ public class FieldManager : MonoBehaviour
         int count = field.Tiles.Count;
         // Each call takes the item at index count, trimming the surplus from the end into the
         // pool.
-        while (collectionE.Count > count)
+        while (collectionActive.Count > count)
         {
             TileDisable(count).IsActive = false;
         }
         int index = 0;
-        foreach (var uTile in field.Tiles)
+        foreach (var entry in field.Tiles)
         {
-            // TileEnable and Add both append, so collectionE[index] exists afterwards.
-            if (index > collectionE.Count - 1)
+            // TileEnable and Add both append, so collectionActive[index] exists afterwards.
+            if (index > collectionActive.Count - 1)
             {
                 if (collectionUnactive.Count > 0)
                 {
@@ -100,21 +100,21 @@ public class FieldManager : MonoBehaviour
                 }
                 else
                 {
-                    collectionE.Add(CreateTile());
-                    collectionE[index].IsActive = true;
+                    collectionActive.Add(CreateTile());
+                    collectionActive[index].IsActive = true;
                 }
             }
-            SetTileUnity(collectionE[index], uTile.Value);
-            collectionE[index].SetPosition();
+            SetTileUnity(collectionActive[index], entry.Value);
+            collectionActive[index].SetPosition();
             index++;
         }
-        foreach (var uTile in collectionE)
+        foreach (var uTile in collectionActive)
         {
             uTile.SimpleButton.Enabled = true;
             uTile.IsPlaying = true;
         }
         ComputeSizeCube();
-        foreach (var uTile in collectionE)
+        foreach (var uTile in collectionActive)
         {
             uTile.Backlight(backlight, maxPoint.Z);
         }
@@ -126,15 +126,15 @@ public class FieldManager : MonoBehaviour
         int count = field.Tiles.Count;
         // Tiles are parked far away so they are not seen at old positions before their drop
         // starts.
-        Vector3 xlocalPosition = new Vector3(1000f, 1000, 1000);
-        while (collectionE.Count > count)
+        Vector3 parkedPosition = new Vector3(1000f, 1000, 1000);
+        while (collectionActive.Count > count)
         {
             TileDisable(count).IsActive = false;
         }
         int index = 0;
-        foreach (var tilePair in field.Tiles)
+        foreach (var entry in field.Tiles)
         {
-            if (index > collectionE.Count - 1)
+            if (index > collectionActive.Count - 1)
             {
                 if (collectionUnactive.Count > 0)
                 {
@@ -142,13 +142,13 @@ public class FieldManager : MonoBehaviour
                 }
                 else
                 {
-                    collectionE.Add(CreateTile());
+                    collectionActive.Add(CreateTile());
                 }
             }
-            collectionE[index].transform.localPosition = xlocalPosition;
-            SetTileUnity(collectionE[index++], tilePair.Value);
+            collectionActive[index].transform.localPosition = parkedPosition;
+            SetTileUnity(collectionActive[index++], entry.Value);
         }
-        foreach (var uTile in collectionE)
+        foreach (var uTile in collectionActive)
         {
             uTile.SimpleButton.Enabled = true;
             uTile.IsPlaying = true;
@@ -175,7 +175,7 @@ public class FieldManager : MonoBehaviour
 
     public void Reset()
     {
-        foreach (var tileUnity in collectionE)
+        foreach (var tileUnity in collectionActive)
         {
             tileUnity.IsActive = false;
         }
@@ -202,7 +202,7 @@ public class FieldManager : MonoBehaviour
 
     public void Pause(bool pause)
     {
-        foreach (var tileUnity in collectionE)
+        foreach (var tileUnity in collectionActive)
         {
             tileUnity.Pause(pause);
         }
@@ -216,10 +216,10 @@ public class FieldManager : MonoBehaviour
         }
         else
         {
-            var tileB = FindTileInCollection(tile);
-            if (tileB != null)
+            var tileUnity = FindTileInCollection(tile);
+            if (tileUnity != null)
             {
-                selector.Click(tileB);
+                selector.Click(tileUnity);
             }
         }
     }
@@ -228,7 +228,7 @@ public class FieldManager : MonoBehaviour
     {
         if (tilePair == null) return;
 
-        foreach (var tileUnity in collectionE)
+        foreach (var tileUnity in collectionActive)
         {
             if (tileUnity.Tile.Check(tilePair.TileA) || tileUnity.Tile.Check(tilePair.TileB))
             {
@@ -290,10 +290,10 @@ public class FieldManager : MonoBehaviour
     TileUnity TileDisable(int index)
     {
         TileUnity uTile = null;
-        if (collectionE.Count > 0)
+        if (collectionActive.Count > 0)
         {
-            uTile = collectionE[index];
-            collectionE.RemoveAt(index);
+            uTile = collectionActive[index];
+            collectionActive.RemoveAt(index);
             collectionUnactive.Add(uTile);
         }
         return uTile;
@@ -306,7 +306,7 @@ public class FieldManager : MonoBehaviour
         {
             uTile = collectionUnactive[0];
             collectionUnactive.RemoveAt(0);
-            collectionE.Add(uTile);
+            collectionActive.Add(uTile);
         }
         return uTile;
     }
@@ -314,7 +314,7 @@ public class FieldManager : MonoBehaviour
     void Awake()
     {
         collectionUnactive = new List<TileUnity>(100);
-        collectionE = new List<TileUnity>(100);
+        collectionActive = new List<TileUnity>(100);
         if (!TileCollectionManager.IsInit)
         {
             TileCollectionManager.Load();
@@ -330,11 +330,11 @@ public class FieldManager : MonoBehaviour
     void SetBacklight(bool enable)
     {
         ComputeSizeCube();
-        foreach (var uTile in collectionE)
+        foreach (var uTile in collectionActive)
         {
             uTile.Backlight(enable, maxPoint.Z);
         }
-        if (collectionE.Count > 0)
+        if (collectionActive.Count > 0)
         {
             StartCoroutine(SetAlignmentPosition(true));
         }
@@ -347,19 +347,19 @@ public class FieldManager : MonoBehaviour
     void ComputeSizeCube()
     {
         int index = 0;
-        for (; index < collectionE.Count; index++)
+        for (; index < collectionActive.Count; index++)
         {
-            if (collectionE[index].IsPlaying) break;
+            if (collectionActive[index].IsPlaying) break;
         }
-        if (index < collectionE.Count)
+        if (index < collectionActive.Count)
         {
-            maxPoint = collectionE[index].Tile.GetPoint();
+            maxPoint = collectionActive[index].Tile.GetPoint();
             minPoint = maxPoint;
-            for (int a = 1; a < collectionE.Count; ++a)
+            for (int a = 1; a < collectionActive.Count; ++a)
             {
-                if (collectionE[a].IsPlaying)
+                if (collectionActive[a].IsPlaying)
                 {
-                    CheckTileInCube(collectionE[a].Tile);
+                    CheckTileInCube(collectionActive[a].Tile);
                 }
             }
         }
@@ -404,7 +404,7 @@ public class FieldManager : MonoBehaviour
 
     TileUnity CreateTile()
     {
-        var uTile = Instantiate(tilePrototype) as TileUnity;
+        var uTile = Instantiate(tilePrototype);
         uTile.Initialization();
         uTile.IsPlaying = true;
         uTile.transform.parent = tilesParent;
@@ -424,17 +424,17 @@ public class FieldManager : MonoBehaviour
         do
         {
             countSorted = 0;
-            for (int a = 1; a < collectionE.Count; ++a)
+            for (int a = 1; a < collectionActive.Count; ++a)
             {
-                if (collectionE[a - 1].positionInField.x > collectionE[a].positionInField.x)
+                if (collectionActive[a - 1].positionInField.x > collectionActive[a].positionInField.x)
                 {
-                    var obj = collectionE[a];
-                    collectionE[a] = collectionE[a - 1];
-                    collectionE[a - 1] = obj;
+                    var obj = collectionActive[a];
+                    collectionActive[a] = collectionActive[a - 1];
+                    collectionActive[a - 1] = obj;
                     countSorted++;
                 }
             }
-        } while (countSorted > collectionE.Count * sortedLevel);
+        } while (countSorted > collectionActive.Count * sortedLevel);
     }
 
     /// <summary>
@@ -454,13 +454,13 @@ public class FieldManager : MonoBehaviour
         // fieldFactor is (1920-432)/1920 = 0.775.
         float fieldFactor = (Screen.width - Screen.height * 2f / 5f) / Screen.width;
         float ratioFieldFuzzy = (float)(maxPoint.X - minPoint.X - 2) / (maxPoint.Y - minPoint.Y) * (tileFactor.x / tileFactor.y);
-        float ratioScreen = (float)Screen.width * fieldFactor / Screen.height;
+        float ratioScreen = Screen.width * fieldFactor / Screen.height;
         // A zero Y span makes the float ratio infinite or NaN, so it is tested on its own.
         if (maxPoint.Y - minPoint.Y == 0 || ratioFieldFuzzy > ratioScreen)
         {
             // Width-bound case: the camera is scaled so the X span plus a three-tile margin fits
             // into the part fieldFactor leaves.
-            float cameraRatio = (float)Screen.width / (Screen.height / viewCamera.orthographicSize);
+            float cameraRatio = Screen.width / (Screen.height / viewCamera.orthographicSize);
             float sizeField = tileFactor.x * (maxPoint.X - minPoint.X + 3) * 0.5f / fieldFactor;
             orthSize = viewCamera.orthographicSize / (cameraRatio / sizeField);
         }
@@ -487,13 +487,13 @@ public class FieldManager : MonoBehaviour
 
     IEnumerator ShowTiles(bool backlight)
     {
-        float waitSecond = timeTilesMove / collectionE.Count;
+        float waitSecond = timeTilesMove / collectionActive.Count;
         yield return null;
-        for (int a = 0; a < collectionE.Count; ++a)
+        for (int a = 0; a < collectionActive.Count; ++a)
         {
-            collectionE[a].IsActive = true;
+            collectionActive[a].IsActive = true;
             // A negative start time is a delay, spreading the drops over timeTilesMove.
-            StartCoroutine(MoveShow(collectionE[a], -waitSecond * a));
+            StartCoroutine(MoveShow(collectionActive[a], -waitSecond * a));
         }
 
         yield return new WaitForSeconds(timeTilesMove);
@@ -503,10 +503,10 @@ public class FieldManager : MonoBehaviour
 
     IEnumerator HideTiles()
     {
-        float waitSecond = timeTilesMove / collectionE.Count;
-        for (int a = 0; a < collectionE.Count; ++a)
+        float waitSecond = timeTilesMove / collectionActive.Count;
+        for (int a = 0; a < collectionActive.Count; ++a)
         {
-            var item = collectionE[a];
+            var item = collectionActive[a];
             StartCoroutine(MoveHide(item, -waitSecond * a, () =>
             {
                 collectionUnactive.Add(item);
@@ -515,27 +515,27 @@ public class FieldManager : MonoBehaviour
         }
         // The list is cleared at once, but each tile reaches the pool only when its animation
         // ends, so during the hide it is in neither list.
-        collectionE.Clear();
+        collectionActive.Clear();
         yield return new WaitForSeconds(timeTilesMove);
         if (OnHidden != null) OnHidden();
     }
 
     IEnumerator ScrambleInternal(Dictionary<int, Mahjong.Tile> field, bool backlight)
     {
-        float waitSecond = scrambleTime / collectionE.Count;
+        float waitSecond = scrambleTime / collectionActive.Count;
         // Surplus tiles are taken from the front and sink away; the rest are given the new layout.
-        int removesCount = collectionE.Count - field.Count;
+        int removesCount = collectionActive.Count - field.Count;
         List<TileUnity> removes = null;
         if (removesCount > 0)
         {
-            removes = new List<TileUnity>(collectionE.GetRange(0, removesCount));
-            collectionE.RemoveRange(0, removesCount);
+            removes = new List<TileUnity>(collectionActive.GetRange(0, removesCount));
+            collectionActive.RemoveRange(0, removesCount);
         }
         int index = 0;
         foreach (var tile in field)
         {
-            if (index < collectionE.Count)
-                StartCoroutine(MoveScramble(collectionE[index++], tile.Value, -waitSecond * index));
+            if (index < collectionActive.Count)
+                StartCoroutine(MoveScramble(collectionActive[index++], tile.Value, -waitSecond * index));
         }
 
         if (removes != null)
@@ -676,11 +676,11 @@ public class FieldManager : MonoBehaviour
         }
     }
 
-    TileUnity FindTileInCollection(Mahjong.Tile tileA)
+    TileUnity FindTileInCollection(Mahjong.Tile tile)
     {
-        foreach (var item in collectionE)
+        foreach (var item in collectionActive)
         {
-            if (item.Tile.Equals(tileA))
+            if (item.Tile.Equals(tile))
             {
                 return item;
             }
@@ -688,11 +688,11 @@ public class FieldManager : MonoBehaviour
         return null;
     }
 
-    int GetTileIndex(Mahjong.Tile tileB)
+    int GetTileIndex(Mahjong.Tile tile)
     {
-        for (int a = 0; a < collectionE.Count; ++a)
+        for (int a = 0; a < collectionActive.Count; ++a)
         {
-            if (collectionE[a].Tile.Equals(tileB))
+            if (collectionActive[a].Tile.Equals(tile))
             {
                 return a;
             }

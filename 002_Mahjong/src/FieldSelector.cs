@@ -36,13 +36,13 @@ public class FieldSelector : MonoBehaviour
         Reset();
         spritesClick.Clear();
         spritesHint.Clear();
-        SpriteRenderer go = sprites[0];
+        SpriteRenderer prototype = sprites[0];
         for (int i = 1; i < sprites.Count; i++)
             {
             DestroyObject(sprites[i].gameObject);
             }
         sprites.Clear();
-        sprites.Add(go);
+        sprites.Add(prototype);
         }
     public void Play()
         {
@@ -153,7 +153,7 @@ public class FieldSelector : MonoBehaviour
                 return particle[i];
                 }
             }
-        ParticleSystem partS = (ParticleSystem)Instantiate(particle[0]);
+        ParticleSystem partS = Instantiate(particle[0]);
         partS.transform.parent = particle[0].transform.parent;
         particle.Add(partS);
         return partS;
@@ -168,7 +168,7 @@ public class FieldSelector : MonoBehaviour
                 return sprites[i];
                 }
             }
-        SpriteRenderer selectSprite = (SpriteRenderer)Instantiate(sprites[0]);
+        SpriteRenderer selectSprite = Instantiate(sprites[0]);
         selectSprite.transform.parent = sprites[0].transform.parent;
         selectSprite.name = sprites[0].name;
         sprites.Add(selectSprite);

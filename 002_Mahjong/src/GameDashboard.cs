@@ -120,8 +120,8 @@ public class GameDashboard : MonoBehaviour
         {
 			// With timeFlash 1 and 0.25 s elapsed, the colour is a quarter of the way to the
 			// default.
-			float delta = (counterTime += Time.deltaTime) / timeFlash;
-			textScore.color = Color.Lerp(colorFrom, colorDefaultScore, delta);
+			float progress = (counterTime += Time.deltaTime) / timeFlash;
+			textScore.color = Color.Lerp(colorFrom, colorDefaultScore, progress);
 			yield return null;
         }
         yield break;

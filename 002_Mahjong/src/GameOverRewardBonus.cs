@@ -55,7 +55,7 @@ public class GameOverRewardBonus : MonoBehaviour
 
 	public virtual void SetSprite(string spriteName)
 	{
-		int index = this.GetSpriteByName (spriteName);
+		int index = this.GetSpriteIndex (spriteName);
 		// Unknown, null or empty names leave the current icon unchanged.
 		if (index > -1) {
 			this.imageIcon.sprite = this.sprites [index];
@@ -81,7 +81,7 @@ public class GameOverRewardBonus : MonoBehaviour
 
 	#region Internal API
 
-	int GetSpriteByName(string spriteName)
+	int GetSpriteIndex(string spriteName)
 	{
 		if (spriteName == null || spriteName.Length == 0)
 			return -1;

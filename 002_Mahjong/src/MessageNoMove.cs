@@ -49,7 +49,7 @@ public class MessageNoMove : MonoBehaviour {
 		}
 	}
 
-	bool RendererMesh
+	bool CanvasEnabled
 	{
 		get
 		{
@@ -83,7 +83,7 @@ public class MessageNoMove : MonoBehaviour {
 		{
 			this.Title = string.Empty;
 		}
-		this.RendererMesh = true;
+		this.CanvasEnabled = true;
 		// Запускаем анимацию
 		SendMessage("EmergenceShow");
 	}
@@ -96,7 +96,7 @@ public class MessageNoMove : MonoBehaviour {
 		this.Title = title;
 		this.Message = message;
 		this.buttonText.text = buttonText;
-		this.RendererMesh = true;
+		this.CanvasEnabled = true;
 		this.SetButtonsEnabled (true);
 		// Запускаем анимацию
 		SendMessage("EmergenceShow");
@@ -120,7 +120,7 @@ public class MessageNoMove : MonoBehaviour {
 	// Вызывает переинициализацию состояния кнопок
 	void Start()
 	{
-		RendererMesh = false;
+		CanvasEnabled = false;
 		this.SetButtonsEnabled(false);
 		// Вызываем сброс состояния объекта на всех компонентах которые могут обрабатывать это
 		// действие 
@@ -142,7 +142,7 @@ public class MessageNoMove : MonoBehaviour {
 		if (result) {
 			this.SetButtonsEnabled (true);
 		} else {
-			this.RendererMesh = false;
+			this.CanvasEnabled = false;
 		}
 
 	}
@@ -160,7 +160,7 @@ public class MessageNoMove : MonoBehaviour {
 		// The canvas stays on if the hide animation reports failure.
 		if (result)
 		{
-			RendererMesh = false;
+			CanvasEnabled = false;
 		}
 	}
 	#endregion

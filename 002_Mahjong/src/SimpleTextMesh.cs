@@ -26,26 +26,26 @@ public class SimpleTextMesh : MonoBehaviour
 	private void SetText (string inputText) {
 		int counterChar = 0;
 		StringBuilder stringBuilder = new StringBuilder();
-		string[] sa = inputText.Split(' ');
-		for (int i = 0; i < sa.Length; i++) {
+		string[] words = inputText.Split(' ');
+		for (int i = 0; i < words.Length; i++) {
 			// A word longer than the limit is emitted in full-length chunks on their own lines,
 			// and the remainder continues the current flow.
-			while (sa[i].Length > countCharInLine) {
+			while (words[i].Length > countCharInLine) {
 				if (counterChar > 0) {
 					stringBuilder.AppendLine();
 					counterChar = 0;
 				}
-				stringBuilder.AppendLine(sa[i].Substring(0, countCharInLine));
-				sa[i] = sa[i].Remove(0, countCharInLine);
+				stringBuilder.AppendLine(words[i].Substring(0, countCharInLine));
+				words[i] = words[i].Remove(0, countCharInLine);
 			}
 
 			// The counter ignores the separating spaces. With limit 50, counter 45 and an
 			// 8-character word, 53 > 50 forces a break and the counter restarts at 8.
-			if ((counterChar = counterChar + sa[i].Length) > countCharInLine) {
-				counterChar = sa[i].Length;
+			if ((counterChar = counterChar + words[i].Length) > countCharInLine) {
+				counterChar = words[i].Length;
 				stringBuilder.AppendLine();
 			}
-			stringBuilder.Append(sa[i] + " ");
+			stringBuilder.Append(words[i] + " ");
 		}
 		mesh.text = stringBuilder.ToString();
 	}

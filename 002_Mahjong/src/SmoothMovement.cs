@@ -11,20 +11,20 @@ public class SmoothMovement : MonoBehaviour
 	public Quaternion QuaternionFrom {get;set;}
 	public Quaternion QuaternionTo {get;set;}
 	
-	public Transform transforms {get; protected set;}
+	public Transform node {get; protected set;}
 
 	public void Move(float time, Action callBack = null)
 	{
 		// Compares the stored PositionFrom, before it is refreshed from the transform, so a move
 		// can be skipped even when the object has drifted away from PositionTo.
 		if (PositionFrom == PositionTo) return;
-		StartCoroutine(MovePosition(PositionFrom = transforms.localPosition, PositionTo, time, callBack));
+		StartCoroutine(MovePosition(PositionFrom = node.localPosition, PositionTo, time, callBack));
 	}
 
 	public void Move(Vector3 to, float time, Action callBack = null)
 	{
 		if (PositionFrom == to) return;
-		StartCoroutine(MovePosition(PositionFrom = transforms.localPosition, to, time, callBack));
+		StartCoroutine(MovePosition(PositionFrom = node.localPosition, to, time, callBack));
 	}
 
 	public void Move(Vector3 from, Vector3 to, float time, Action callBack = null)
@@ -36,37 +36,37 @@ public class SmoothMovement : MonoBehaviour
 	public void Rescale(float time, Action callBack = null)
 	{
 		if (ScaleFrom == ScaleTo) return;
-		StartCoroutine(RescalePosition(ScaleFrom = transforms.localScale, ScaleTo, time, callBack));
+		StartCoroutine(MoveScale(ScaleFrom = node.localScale, ScaleTo, time, callBack));
 	}
 
 	public void Rescale(Vector3 to, float time, Action callBack = null)
 	{
 		if (ScaleFrom == to) return;
-		StartCoroutine(RescalePosition(ScaleFrom = transforms.localScale, to, time, callBack));
+		StartCoroutine(MoveScale(ScaleFrom = node.localScale, to, time, callBack));
 	}
 
 	public void Rescale(Vector3 from, Vector3 to, float time, Action callBack = null)
 	{
 		if (from == to) return;
-		StartCoroutine(RescalePosition(from, to, time, callBack));
+		StartCoroutine(MoveScale(from, to, time, callBack));
 	}
 
 	public void Rotate(float time, Action callBack = null)
 	{
 		if (QuaternionFrom == QuaternionTo) return;
-		StartCoroutine(RotatePosition(QuaternionFrom = transforms.localRotation, QuaternionTo, time, callBack));
+		StartCoroutine(MoveRotation(QuaternionFrom = node.localRotation, QuaternionTo, time, callBack));
 	}
 	
 	public void Rotate(Quaternion to, float time, Action callBack = null)
 	{
 		if (QuaternionFrom == to) return;
-		StartCoroutine(RotatePosition(QuaternionFrom = transforms.localRotation, to, time, callBack));
+		StartCoroutine(MoveRotation(QuaternionFrom = node.localRotation, to, time, callBack));
 	}
 	
 	public void Rotate(Quaternion from, Quaternion to, float time, Action callBack = null)
 	{
 		if (from == to) return;
-		StartCoroutine(RotatePosition(from, to, time, callBack));
+		StartCoroutine(MoveRotation(from, to, time, callBack));
 	}
 
 
@@ -88,17 +88,17 @@ public class SmoothMovement : MonoBehaviour
 			// Waits before writing, so the first write already includes one frame of progress.
 			yield return null;
 			
-			transforms.localPosition = Vector3.Lerp(from, to, 1 - Mathf.Pow(1 - (counterTime / time), 3));
+			node.localPosition = Vector3.Lerp(from, to, 1 - Mathf.Pow(1 - (counterTime / time), 3));
 		}
 		while(counterTime < time);
 		
 		// The callback runs before PositionFrom is updated to the final position.
 		if (method != null) method();
 		
-		PositionFrom = transforms.localPosition;
+		PositionFrom = node.localPosition;
 	}
 
-	IEnumerator RescalePosition(Vector3 from, Vector3 to, float time, Action method)
+	IEnumerator MoveScale(Vector3 from, Vector3 to, float time, Action method)
 	{
 		float counterTime = 0;
 
@@ -109,20 +109,20 @@ public class SmoothMovement : MonoBehaviour
 			
 			yield return null;
 			
-			transforms.localScale = Vector3.Lerp(from, to, 1 - Mathf.Pow(1 - (counterTime / time), 3));
+			node.localScale = Vector3.Lerp(from, to, 1 - Mathf.Pow(1 - (counterTime / time), 3));
 		}
 		while(counterTime < time);
 		
 		if (method != null) method();
 		
-		ScaleFrom = transforms.localScale;
+		ScaleFrom = node.localScale;
 	}
 
 	/// <summary>
 	/// Rotation eases with a quadratic instead, 1 - (1 - t)^2. At half the time it has covered 0.75
 	/// of the turn.
 	/// </summary>
-	IEnumerator RotatePosition(Quaternion from, Quaternion to, float time, Action method)
+	IEnumerator MoveRotation(Quaternion from, Quaternion to, float time, Action method)
 	{
 		float counterTime = 0;
 		
@@ -133,13 +133,13 @@ public class SmoothMovement : MonoBehaviour
 			
 			yield return null;
 			
-			transforms.localRotation = Quaternion.Lerp(from, to, 1 - Mathf.Pow(1 - (counterTime / time), 2));
+			node.localRotation = Quaternion.Lerp(from, to, 1 - Mathf.Pow(1 - (counterTime / time), 2));
 		}
 		while(counterTime < time);
 		
 		if (method != null) method();
 		
-		QuaternionFrom = transforms.localRotation;
+		QuaternionFrom = node.localRotation;
 	}
 
 	/// <summary>
@@ -148,13 +148,9 @@ public class SmoothMovement : MonoBehaviour
 	/// </summary>
 	void Awake()
 	{
-		transforms = transform;
-		Vector3 vector3 = transforms.localPosition;
-		PositionFrom = vector3;
-		PositionTo = vector3;
-		QuaternionTo = QuaternionFrom = transforms.localRotation;
-		vector3 = transforms.localScale;
-		ScaleFrom = vector3;
-		ScaleTo = vector3;
+		node = transform;
+		PositionTo = PositionFrom = node.localPosition;
+		QuaternionTo = QuaternionFrom = node.localRotation;
+		ScaleTo = ScaleFrom = node.localScale;
 	}
 }

@@ -104,9 +104,9 @@ public class TileCollectionManager : MonoBehaviour
             // Load prefab.
             ResourceRequest request = Resources.LoadAsync<TileCollectionManager>("Prefabs/TilesCollections");
             yield return request;
-            TileCollectionManager collection = Instantiate(request.asset as TileCollectionManager);
-            collection.name = "TilesCollections";
-            instance = collection;
+            TileCollectionManager manager = Instantiate(request.asset as TileCollectionManager);
+            manager.name = "TilesCollections";
+            instance = manager;
             }
         }
     public static void Load()
@@ -115,9 +115,9 @@ public class TileCollectionManager : MonoBehaviour
             {
             // Load prefab.
             TileCollectionManager asset = Resources.Load<TileCollectionManager>("Prefabs/TilesCollections");
-            TileCollectionManager collection = Instantiate(asset);
-            collection.name = "TilesCollections";
-            instance = collection;
+            TileCollectionManager manager = Instantiate(asset);
+            manager.name = "TilesCollections";
+            instance = manager;
             }
         }
     SpriteCollection Load(string nameColleciton)

@@ -201,8 +201,7 @@ public class TileUnity : MonoBehaviour
         colorSafe = SpriteTile.color;
         // The tint cuts green and blue by 10% and forces alpha to 1.
         Color colorChange = new Color(colorSafe.r, colorSafe.g * 0.9f, colorSafe.b * 0.9f, 1);
-        float alphaZ = 0;
-        Vector3 alpha = Vector3.zero;
+        Vector3 angles = Vector3.zero;
 
         // x goes 0..PI at 1.5 per second, about 2.1 s; the tint peaks at x = PI/2 and the swing of
         // 10 * e^-x degrees shrinks to about 0.43 by the end.
@@ -210,9 +209,9 @@ public class TileUnity : MonoBehaviour
             {
             SpriteTile.color = Color.Lerp(colorSafe, colorChange, Mathf.Sin(x));
             // Attenuation.
-            alpha.z = 10 * Mathf.Exp(-x) *
+            angles.z = 10 * Mathf.Exp(-x) *
                 Mathf.Sin(10 * x);
-            node.localRotation = Quaternion.Euler(alpha);
+            node.localRotation = Quaternion.Euler(angles);
             yield return null;
             }
         // colorSafe may have been replaced by Backlight during the run, so the latest shade is
@@ -252,7 +251,7 @@ public class TileUnity : MonoBehaviour
                     }
 
                 // Highlight tiles over the top one level
-                float value = 1 - 2 * delta - (maxLevel - tile.z) * delta;
+                float value = 1 - backlightCanMoveDelta * delta - (maxLevel - tile.z) * delta;
                 color = new Color(value, value, value, 1);
                 }
             }

@@ -72,32 +72,32 @@ public class TimerComponent : MonoBehaviour
 
         // The remaining fraction, so 30 s on a 120 s total gives 0.75. Overruns are clamped to 0
         // and never go negative.
-        float attitude = 1 - timeValue / totalTime;
-		if(attitude < 0 )
+        float ratio = 1 - timeValue / totalTime;
+		if(ratio < 0 )
 		{
-			attitude = 0;
+			ratio = 0;
 		}
 
         // Scaled to 0..3 so each third of the bar blends between one pair of colours: D to C, C to
         // B, then B to A.
-        SetTimerColor(attitude * 3);
-        SetTimerLevels(attitude);
+        SetTimerColor(ratio * 3);
+        SetTimerLevels(ratio);
 
-		fluidTimer.fillAmount = attitude;
+		fluidTimer.fillAmount = ratio;
     }
 
-	private void SetTimerLevels(float attitude)
+	private void SetTimerLevels(float ratio)
 	{
 		// With 0.75 left the tier is 3; 0.05 or less left gives tier 0.
-		if(attitude > 0.7f)
+		if(ratio > Mahjong.Settings.Values.TimePosiotionStar3)
 		{
 			timerLevels.SetLevel(3);
 		}
-		else if (attitude > 0.35f)
+		else if (ratio > Mahjong.Settings.Values.TimePosiotionStar2)
 		{
 			timerLevels.SetLevel(2);
 		}
-		else if (attitude > 0.05f)
+		else if (ratio > Mahjong.Settings.Values.TimePosiotionStar1)
 		{
 			timerLevels.SetLevel(1);
 		}
@@ -107,19 +107,19 @@ public class TimerComponent : MonoBehaviour
 		}
 	}
 
-    private void SetTimerColor(float attitude)
+    private void SetTimerColor(float colorPosition)
     {
-        if(attitude > 2)
+        if(colorPosition > 2)
         {
-			fluidTimer.color = Color.Lerp(colorB, colorA, attitude - 2);
+			fluidTimer.color = Color.Lerp(colorB, colorA, colorPosition - 2);
 		}
-        else if(attitude > 1)
+        else if(colorPosition > 1)
         {
-			fluidTimer.color = Color.Lerp(colorC, colorB, attitude - 1);
+			fluidTimer.color = Color.Lerp(colorC, colorB, colorPosition - 1);
 		}
 		else
 		{
-			fluidTimer.color = Color.Lerp(colorD, colorC, attitude);
+			fluidTimer.color = Color.Lerp(colorD, colorC, colorPosition);
 		}
     }
 

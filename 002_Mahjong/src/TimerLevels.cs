@@ -8,7 +8,7 @@ public class TimerLevels : MonoBehaviour
 	public Color colorEnable = Color.white;
 	public Color colorDisable = Color.white;
 
-	private int currentValues = -1;
+	private int currentLevel = -1;
 
 	/// <summary>
 	/// Lights the first level entries and dims the rest. Texts must be at least as long as images.
@@ -16,18 +16,18 @@ public class TimerLevels : MonoBehaviour
 	public void SetLevel(int level)
 	{
 		// Skips the work when the level has not changed, since this runs on every timer update.
-		if(currentValues == level)
+		if(currentLevel == level)
 		{
 			return;
 		}
 
 		for(int i = 0; i < images.Length; ++i)
 		{
-			bool result = (i < level);
-			texts[i].color = (result) ? colorEnable : colorDisable;
-			images[i].color = (result) ? colorEnable : colorDisable;
+			bool enable = (i < level);
+			texts[i].color = (enable) ? colorEnable : colorDisable;
+			images[i].color = (enable) ? colorEnable : colorDisable;
 		}
-		currentValues = level;
+		currentLevel = level;
 	}
 
 	private void Start()

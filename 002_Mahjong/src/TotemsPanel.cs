@@ -14,12 +14,12 @@ public class TotemsPanel : MonoBehaviour
         get { return totems[index]; }
     }
 
-    public void Init(TotemsCollection modelT)
+    public void Init(TotemsCollection collection)
     {
         // Extra models or extra slots beyond the shorter of the two lists are ignored.
-        for(int i = 0; i < totems.Length && i < modelT.Length; ++i)
+        for(int i = 0; i < totems.Length && i < collection.Length; ++i)
         {
-            totems[i].CurrentTotem = modelT[i];
+            totems[i].CurrentTotem = collection[i];
         }
     }
 
