@@ -66,7 +66,7 @@ public class MapController : MonoBehaviour
         states.Add(Present.Name, new Present(this));
         states.Add(Help.Name, new Help(this));
 
-        worldComponent.OnClickLevel += (map, level) => activeState.MapLevelClick(map, level);
+        worldComponent.OnClickLevel += (level, map) => activeState.MapLevelClick(level, map);
         worldComponent.OnClickDoor += (idMap) => activeState.MapDoorClick(idMap);
 
         levelInfoComponent.OnClick += (result) => activeState.LevelInfoClick(result);
@@ -106,7 +106,7 @@ public class MapController : MonoBehaviour
     {
         void ButtonClick(string message);
 
-        void MapLevelClick(int map, int level);
+        void MapLevelClick(int level, int map);
 
         void LevelInfoClick(string result);
 
@@ -183,7 +183,7 @@ public class MapController : MonoBehaviour
         {
         }
 
-        public virtual void MapLevelClick(int map, int level)
+        public virtual void MapLevelClick(int level, int map)
         {
         }
 
@@ -339,10 +339,10 @@ public class MapController : MonoBehaviour
                 {
                     var now = DateTime.Now;
                     var timeLast = CheckLastDateTime();
-                    var min = (float) (now - timeLast).TotalSeconds;
+                    var seconds = (float) (now - timeLast).TotalSeconds;
 
-                    var add = (int) (min/1200); // 20 минут на одну жизнь
-                    min -= add*1200;
+                    var add = (int) (seconds/Values.TimeForRecoveryLifes); // 20 минут на одну жизнь
+                    seconds -= add*Values.TimeForRecoveryLifes;
 
                     if (add > 0)
                     {
@@ -354,9 +354,9 @@ public class MapController : MonoBehaviour
 
                     if (Model.Values.Lives < Model.Values.LivesBase)
                     {
-                        var ts = new TimeSpan((long) (min*1e7f));
+                        var ts = new TimeSpan((long) (seconds*1e7f));
                         Model.Values.TimeLastGame = DateTime.Now.Subtract(ts).ToBinary();
-                        Dashboard.LifesTime(1200f - min);
+                        Dashboard.LifesTime(Values.TimeForRecoveryLifes - seconds);
                     }
                     else
                     {
@@ -412,7 +412,7 @@ public class MapController : MonoBehaviour
 
                 Boosters.Show(Model.Boosters);
                 Boosters.SetSelect(Model.Boosters.SelectIndex);
-                ViewManager.SetBack(0.25f, 0.6f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0.6f);
                 LevelInfo.Show(Model.Games.CurrentLevel);
             }
 
@@ -461,19 +461,19 @@ public class MapController : MonoBehaviour
 
                 if (Model.Values.TimeLastGame == 0)
                 {
-                    var now = DateTime.Now + new TimeSpan(0, 0, Model.Games.CurrentLevel.TravelTime);
-                    Model.Values.TimeLastGame = now.ToBinary();
+                    var timeLastGame = DateTime.Now + new TimeSpan(0, 0, Model.Games.CurrentLevel.TravelTime);
+                    Model.Values.TimeLastGame = timeLastGame.ToBinary();
                 }
 
-                ViewManager.SetFore(0.5f, 1f);
-                ViewManager.SwitchScene("Game", 0.5f);
+                ViewManager.SetFore(View.TimeBlackoutSceneSwitching, 1f);
+                ViewManager.SwitchScene("Game", View.TimeBlackoutSceneSwitching);
                 SoundController.instance.PlayButton();
             }
 
             private void BackToReady()
             {
                 ChangeState(Ready.Name);
-                ViewManager.SetBack(0.25f, 0f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0f);
                 LevelInfo.Hide();
                 SoundController.instance.PlayButton();
             }
@@ -486,7 +486,7 @@ public class MapController : MonoBehaviour
         private class Message : MapStateBase
         {
             public const string Name = "Message";
-            private string callback;
+            private string returnState;
 
             public Message(MapController mapsController)
             {
@@ -507,31 +507,31 @@ public class MapController : MonoBehaviour
 
             private void MessageOnHidden(bool obj)
             {
-                if (callback == null || callback.Length == 0)
+                if (returnState == null || returnState.Length == 0)
                 {
                     throw new NullReferenceException();
                 }
 
-                ChangeState(callback, Name);
+                ChangeState(returnState, Name);
             }
 
             public override void OnEnter(string oldState, object args)
             {
-                callback = oldState;
-                ViewManager.SetBack(0.25f, 0.5f);
+                returnState = oldState;
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0.5f);
                 MessageBox.Show();
             }
 
             public override void OnEscape()
             {
                 MessageBox.Hide();
-                ViewManager.SetBack(0.25f, 0f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0f);
             }
 
             private void MessageOnClick()
             {
                 MessageBox.Hide();
-                ViewManager.SetBack(0.25f, 0f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0f);
             }
         }
 
@@ -568,7 +568,7 @@ public class MapController : MonoBehaviour
             public override void OnEnter(string oldState, object args)
             {
                 indexMap = 0;
-                ViewManager.SetBack(0.25f, 0.6f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0.6f);
                 PresentView.Show();
                 SetMap();
             }
@@ -590,7 +590,7 @@ public class MapController : MonoBehaviour
 
             public override void OnExit(string newState)
             {
-                ViewManager.SetBack(0.25f, 0f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0f);
                 PresentView.Hide();
             }
 
@@ -614,30 +614,30 @@ public class MapController : MonoBehaviour
             {
                 itemMessage = PresentView[id];
                 itemMessage.IsShowMessage = true;
-                var index = indexMap*12 + id*2 + 1; // Каждый второй начиная с 1
+                var index = indexMap*GameMap.Count + id*2 + 1; // Каждый второй начиная с 1
                 itemMessage.Message = string.Format(TextManager.GetString("prizeDescript"), index);
             }
 
             private void PresentView_OnCollectClick()
             {
-                var present = Model.Games[indexMap];
-                var getAll = false;
+                var map = Model.Games[indexMap];
+                var anyMissing = false;
 
-                for (int i = 0; i < 12; i += 2) // Нечёт
+                for (int i = 0; i < GameMap.Count; i += 2) // Нечёт
                 {
-                    if (present[i].CountPresent == 0)
+                    if (map[i].CountPresent == 0)
                     {
-                        getAll = true;
+                        anyMissing = true;
                         break;
                     }
                 }
 
-                if (!getAll)
+                if (!anyMissing)
                 {
-                    for (int i = 0; i < 12; i += 2)
-                        present[i].CountPresent--;
+                    for (int i = 0; i < GameMap.Count; i += 2)
+                        map[i].CountPresent--;
                     SetMap();
-                    Model.Values.Coins += present.PrizeCollect;
+                    Model.Values.Coins += map.PrizeCollect;
                     Dashboard.Coins = Model.Values.Coins;
                 }
             }
@@ -664,7 +664,7 @@ public class MapController : MonoBehaviour
 
             private void SetMap()
             {
-                if (indexMap < 0 || indexMap >= 10)
+                if (indexMap < 0 || indexMap >= GamesCollection.CountMaps)
                 {
                     indexMap = 0;
                 }
@@ -685,7 +685,7 @@ public class MapController : MonoBehaviour
             public Tiles(MapController mapsController)
             {
                 controller = mapsController;
-                TilesView.OnButtonClick += TileSetting_OnButtonClick;
+                TilesView.OnButtonClick += TilesView_OnButtonClick;
             }
 
             public override string GetName
@@ -700,7 +700,7 @@ public class MapController : MonoBehaviour
 
             public override void OnEnter(string oldState, object args)
             {
-                ViewManager.SetBack(0.25f, 0.6f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0.6f);
                 TilesView.Show();
                 indexMap = 0;
                 SetMap();
@@ -713,11 +713,11 @@ public class MapController : MonoBehaviour
 
             public override void OnExit(string newState)
             {
-                ViewManager.SetBack(0.25f, 0f);
+                ViewManager.SetBack(View.TimeBlackoutShowDialog, 0f);
                 TilesView.Hide();
             }
 
-            private void TileSetting_OnButtonClick(string message)
+            private void TilesView_OnButtonClick(string message)
             {
                 if (message == "escape")
                 {
@@ -771,7 +771,7 @@ public class MapController : MonoBehaviour
                 }
                 else
                 {
-                    if (indexMap < 0 || indexMap >= 10)
+                    if (indexMap < 0 || indexMap >= GamesCollection.CountMaps)
                     {
                         indexMap = 0;
                     }
@@ -815,7 +815,7 @@ public class MapController : MonoBehaviour
                 }
                 else if (Model.Games.IsOpenLevel)
                 {
-                    var index = Model.Games.LastMap.Id*12 + Model.Games.LastLevel.Id + 1;
+                    var index = Model.Games.LastMap.Id*GameMap.Count + Model.Games.LastLevel.Id + 1;
                     ShowMessage(TextManager.GetString("UnlockedLevel"), index);
                     Model.Games.IsOpenLevel = false;
                 }
@@ -823,8 +823,8 @@ public class MapController : MonoBehaviour
 
             public override void OnEscape()
             {
-                ViewManager.SetFore(0.5f, 1f);
-                ViewManager.SwitchScene("Lobby", 0.5f);
+                ViewManager.SetFore(View.TimeBlackoutSceneSwitching, 1f);
+                ViewManager.SwitchScene("Lobby", View.TimeBlackoutSceneSwitching);
             }
 
             public override void ButtonClick(string message)
@@ -893,7 +893,7 @@ public class MapController : MonoBehaviour
                     if (Model.Values.Lives < Model.Values.LivesBase)
                     {
                         Model.Values.TimeLastGame = DateTime.Now.ToBinary();
-                        Dashboard.LifesTime(1200f);
+                        Dashboard.LifesTime(Values.TimeForRecoveryLifes);
                     }
                     else
                     {
@@ -1085,7 +1085,7 @@ public class MapController : MonoBehaviour
                 }
                 else
                 {
-                    BackToLobby();
+                    BackToReady();
                 }
             }
 
@@ -1110,7 +1110,7 @@ public class MapController : MonoBehaviour
 
             #region Back_To
 
-            private void BackToLobby()
+            private void BackToReady()
             {
                 ChangeState(Ready.Name);
             }

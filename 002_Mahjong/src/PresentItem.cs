@@ -70,8 +70,7 @@ public class PresentItem : MonoBehaviour
         else
         {
             ActiveImage = true;
-            Sprite sprite = GetTexture(name);
-            icon.sprite = sprite;
+            icon.sprite = GetSprite(name);
             icon.SetNativeSize();
         }      
     }
@@ -93,7 +92,7 @@ public class PresentItem : MonoBehaviour
         }));
     }
 
-    Sprite GetTexture(string name)
+    Sprite GetSprite(string name)
     {
 
         // Sprites are loaded once per name and reused; the cache is built in Start, so no image
@@ -103,10 +102,10 @@ public class PresentItem : MonoBehaviour
             return cacheSprite[name];
         }
 
-        Sprite sp = loader.GetPresent(name);
-        cacheSprite.Add(name, sp);
+        Sprite sprite = loader.GetPresent(name);
+        cacheSprite.Add(name, sprite);
 
-        return sp;
+        return sprite;
     }
 
     public string Message { get {return messageText.text; } set { messageText.text = value; } }

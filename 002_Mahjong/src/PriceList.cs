@@ -44,10 +44,9 @@ public class PriceList : IEnumerable<PricePair>
         }
     }
 
-    public void Add(int key, int value)
+    public void Add(int count, int price)
     {
-        PricePair pair = new PricePair(key, value);
-        list.Add(pair);
+        list.Add(new PricePair(count, price));
     }
 
     public IEnumerator<PricePair> GetEnumerator()

@@ -144,8 +144,8 @@ public class ShopComponent : MonoBehaviour {
 		}
 	}
 
-	public void Refresh(Totem findTotem){
-		insetTotems.SetTotem(findTotem);
+	public void Refresh(Totem totem){
+		insetTotems.SetTotem(totem);
 	}
 
 

@@ -56,13 +56,13 @@ public class ShopInsetBoosters : ShopInsetBase
         }
     }
 
-    public void SetTotem(Mahjong.Model.Booster findTotem)
+    public void SetBooster(Mahjong.Model.Booster booster)
     {
-        int index = FindTotem(findTotem.id);
+        int index = FindBooster(booster.id);
 
         if(index > -1)
         {
-            activeItems[index].Set(findTotem);
+            activeItems[index].Set(booster);
         }
     }
 
@@ -74,7 +74,7 @@ public class ShopInsetBoosters : ShopInsetBase
         }
     }
 
-    int FindTotem(int id)
+    int FindBooster(int id)
     {
         for (int i = 0; i < activeItems.Count; i++)
         {
@@ -92,12 +92,12 @@ public class ShopInsetBoosters : ShopInsetBase
         // With no item left to clone, null is returned and the following Set call in SetAll fails.
         if (activeItems.Count == 0) return null;
 
-        var scr = activeItems[0];
-        var obj = Instantiate(scr);
-        obj.transform.SetParent(scr.transform.parent);
-        obj.transform.localScale = Vector3.one;
-        obj.OnClick += HandleButtonGetClick;
-        return obj;
+        var itemOriginal = activeItems[0];
+        var item = Instantiate(itemOriginal);
+        item.transform.SetParent(itemOriginal.transform.parent);
+        item.transform.localScale = Vector3.one;
+        item.OnClick += HandleButtonGetClick;
+        return item;
     }
 
     private void HandleButtonGetClick(ShopViewItem item)

@@ -52,13 +52,13 @@ public class ShopInsetCoins : ShopInsetBase
         }
     }
 
-    public void SetCoin(Coin findCoin)
+    public void SetCoin(Coin coin)
     {
-        int index = FindCoin(findCoin.id);
+        int index = FindCoin(coin.id);
 
         if(index > -1)
         {
-            activeItems[index].Set(findCoin);
+            activeItems[index].Set(coin);
         }
     }
 
@@ -89,12 +89,12 @@ public class ShopInsetCoins : ShopInsetBase
         // refill.
         if (activeItems.Count == 0) return null;
 
-        var scr = activeItems[0];
-        var obj = Instantiate(scr);
-        obj.transform.SetParent(scr.transform.parent);
-        obj.transform.localScale = Vector3.one;
-        obj.OnClick += HandleButtonGetClick;
-        return obj;
+        var itemOriginal = activeItems[0];
+        var item = Instantiate(itemOriginal);
+        item.transform.SetParent(itemOriginal.transform.parent);
+        item.transform.localScale = Vector3.one;
+        item.OnClick += HandleButtonGetClick;
+        return item;
     }
 
     private void HandleButtonGetClick(ShopViewItem item)

@@ -42,13 +42,13 @@ public class ShopInsetLifes : ShopInsetBase
         }
     }
 
-    public void SetTotem(Life findTotem)
+    public void SetLife(Life life)
     {
-        int index = FindTotem(findTotem.id);
+        int index = FindLife(life.id);
 
         if (index > -1)
         {
-            activeItems[index].Set(findTotem);
+            activeItems[index].Set(life);
         }
     }
 
@@ -60,7 +60,7 @@ public class ShopInsetLifes : ShopInsetBase
         }
     }
 
-    int FindTotem(int id)
+    int FindLife(int id)
     {
         for (int i = 0; i < activeItems.Count; i++)
         {
@@ -80,24 +80,24 @@ public class ShopInsetLifes : ShopInsetBase
     {
         if (activeItems.Count == 0) return null;
 
-        ShopLifeViewItem scr = activeItems[0];
+        ShopLifeViewItem itemOriginal = activeItems[0];
 
         foreach (var item in activeItems)
         {
             if (item.lifeType == lifeType)
             {
-                scr = item;
+                itemOriginal = item;
                 break;
             }
         }
 
         // When no item of the type exists the first item is cloned and given the type.
-        var obj = Instantiate(scr);
-        obj.lifeType = lifeType;
-        obj.transform.SetParent(scr.transform.parent);
-        obj.transform.localScale = Vector3.one;
-        obj.OnClick += HandleButtonGetClick;
-        return obj;
+        var newItem = Instantiate(itemOriginal);
+        newItem.lifeType = lifeType;
+        newItem.transform.SetParent(itemOriginal.transform.parent);
+        newItem.transform.localScale = Vector3.one;
+        newItem.OnClick += HandleButtonGetClick;
+        return newItem;
     }
 
     private void HandleButtonGetClick(ShopViewItem item)

@@ -92,12 +92,12 @@ public class ShopInsetTotems : ShopInsetBase
     {
         if (activeItems.Count == 0) return null;
 
-        var scr = activeItems[0];
-        var obj = Instantiate(scr);
-        obj.transform.SetParent(scr.transform.parent);
-        obj.transform.localScale = Vector3.one;
-        obj.OnClick += HandleButtonGetClick;
-        return obj;
+        var itemOriginal = activeItems[0];
+        var item = Instantiate(itemOriginal);
+        item.transform.SetParent(itemOriginal.transform.parent);
+        item.transform.localScale = Vector3.one;
+        item.OnClick += HandleButtonGetClick;
+        return item;
     }
 
     private void HandleButtonGetClick(ShopViewItem item)

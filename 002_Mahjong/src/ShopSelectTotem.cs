@@ -70,7 +70,7 @@ public class ShopSelectTotem : MonoBehaviour {
 	private ShopViewItem CreateItem(){
 		if(items.Count > 0){
 			ShopViewItem itemOriginal = items[0];
-			ShopViewItem item = (ShopViewItem)Instantiate(itemOriginal);
+			ShopViewItem item = Instantiate(itemOriginal);
 			item.transform.SetParent(itemOriginal.transform.parent);
 			item.transform.localScale = Vector3.one;
 			item.OnClick += ItemView_OnClick;

@@ -85,10 +85,10 @@ public class WorldBoosterController : MonoBehaviour {
 	//* //* // Monobehaviour
 
 	void Start(){
-		Init ();
+		InitSpacing ();
 	}
 
-	private void Init(){
+	private void InitSpacing(){
 		if(boosters == null || boosters.Length == 0){
 			return;
 		}

@@ -38,7 +38,7 @@ public class WorldComponent : MonoBehaviour
     {
         // At most the first ten maps are initialised, and games must have an entry for each of
         // them.
-        for (int i = 0; i < maps.Length && i < 10; i++)
+        for (int i = 0; i < maps.Length && i < GamesCollection.CountMaps; i++)
         {
             this[i].Init(games[i]);
             this[i].OnLevelClick += WorldComponent_OnLevelClick;
@@ -63,18 +63,18 @@ public class WorldComponent : MonoBehaviour
 	/// A door opens for maps below openIndex or for bought maps. Every other door shows received
 	/// over required stars, and received is counted only for lastMap; the rest show 0.
 	/// </summary>
-	public void SetDoors(int openIndex, GameMap lastMap, GameMap[] maps ) 
+	public void SetDoors(int openIndex, GameMap lastMap, GameMap[] gameMaps ) 
 	{		
 		for (int i = 0; i < Model.Games.maps.Length; i++)
 		{	
-			if ( i < openIndex || maps[i].MapBuy ) {
+			if ( i < openIndex || gameMaps[i].MapBuy ) {
 				this[i].CloseDoor = false;
 			} else {
 				this[i].CloseDoor = true;
 				if (i != lastMap.Id) {
-					this[i].messagePass.SetMessage(0, maps[i].StarsToPass );
+					this[i].messagePass.SetMessage(0, gameMaps[i].StarsToPass );
 				} else {
-					this[i].messagePass.SetMessage(lastMap.StarsReceived, maps[i].StarsToPass);
+					this[i].messagePass.SetMessage(lastMap.StarsReceived, gameMaps[i].StarsToPass);
 				}
 				
 			}

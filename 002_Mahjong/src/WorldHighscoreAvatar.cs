@@ -9,7 +9,7 @@ public class WorldHighscoreAvatar : MonoBehaviour
     public Text[] meshTimes;
     public AssetsLoader assetsLoader;
 	
-	private System.Random r;
+	private System.Random random;
 	
 	private string[] names = { "Mr Sponge", "Mr Cat", "Mr Red", "Mr Raccoon", "Mr Smile", "Mr Toad", "Mr Tiger", "Mr Nose", "Mr Hamster", "Mr Rage" };
 
@@ -43,18 +43,18 @@ public class WorldHighscoreAvatar : MonoBehaviour
 	
 	void Start()
 	{
-		r = new System.Random();
+		random = new System.Random();
 	}
     public void Set(GameLevel level)
     {
         int[] randoms = GetRandoms(level.Number);
 		// The player's star count picks which of the three rows is theirs. The other rows show a
 		// stored name and the minimum score for that many stars.
-		int user = level.GetCountStar(level.Score);
+		int userStars = level.GetCountStar(level.Score);
 		
 		for (int i = 0; i < 3; i++)	
 		{
-			if (user == i + 1)
+			if (userStars == i + 1)
 			{
 				imageAvatars[i].sprite = assetsLoader.GetAvatar(99);
 				
@@ -90,19 +90,19 @@ public class WorldHighscoreAvatar : MonoBehaviour
 	/// </summary>
 	private int[] GetRandoms( int number ) 
 	{
-		int random = PlayerPrefs.GetInt( "avatars_" + number.ToString(), 0 );
+		int packed = PlayerPrefs.GetInt( "avatars_" + number.ToString(), 0 );
 		
 		int[] result = new int[3];
 		
 		// A stored 0 means nothing has been saved yet. Three distinct values can never all be 0,
 		// so a saved set is never mistaken for an unsaved one.
-		if ( random == 0 ) {
+		if ( packed == 0 ) {
 			
 			bool isRepeat = true;
 			while (isRepeat) {
 				for (int i = 0; i < result.Length; i++) {
-					// r is created in Start, so this must not run before Start.
-					result[i] = r.Next() % 10;
+					// random is created in Start, so this must not run before Start.
+					result[i] = random.Next() % 10;
 				}
 				
 				isRepeat = false;
@@ -124,9 +124,9 @@ public class WorldHighscoreAvatar : MonoBehaviour
 		}
 		else
 		{
-			result [0] = (random >> 16) & 0xFF;
-			result [1] = (random >> 8) & 0xFF;
-			result [2] = (random) & 0xFF;
+			result [0] = (packed >> 16) & 0xFF;
+			result [1] = (packed >> 8) & 0xFF;
+			result [2] = (packed) & 0xFF;
 		}
 		
 		return result;

@@ -72,9 +72,8 @@ public class WorldMap : MonoBehaviour
 	{
         // Builds the levels now only if the map is already visible; otherwise LevelsEnable(true)
         // builds them later.
-        bool b = true;
         this.map = map;
-		if ( levelsEnable == b && !init )
+		if ( levelsEnable == true && !init )
 		{
 			InitInternal( map );
 		}
@@ -111,7 +110,7 @@ public class WorldMap : MonoBehaviour
     void Awake()
     {
         // Exactly 12 level slots are required.
-        if (levels.Length != 12)
+        if (levels.Length != GameMap.Count)
         {
             throw new Exception("Error initialize data");
         }
@@ -125,7 +124,7 @@ public class WorldMap : MonoBehaviour
         aspectRation = layoutElement.minHeight / originalWidth;
         for (int i = 0; i < levels.Length; i++)
         {
-            levels[i].OnClickLevel += MapStructElement_OnClickLevel;
+            levels[i].OnClickLevel += WorldLevel_OnClickLevel;
         }
         messagePass.OnClick += MessagePass_OnClick;
     }
@@ -138,7 +137,7 @@ public class WorldMap : MonoBehaviour
         }
     }
 
-    void MapStructElement_OnClickLevel(int idLevel, int idMap)
+    void WorldLevel_OnClickLevel(int idLevel, int idMap)
     {
         if (OnLevelClick != null)
         {   

@@ -136,9 +136,9 @@ namespace World{
 
 		private void ShowPreview(int mapId)
 		{
-			SpriteCollection collParent = TileCollectionManager.Instance.Get(mapId);
+			SpriteCollection collection = TileCollectionManager.Instance.Get(mapId);
 			for(int i = 0; i < previewTiles.Length; i++){
-				previewTiles[i].sprite = collParent[indexShowTiles[i]];
+				previewTiles[i].sprite = collection[indexShowTiles[i]];
 			}
 		}
 			
