@@ -50,23 +50,23 @@ public class LobbyController : MonoBehaviour
             webManager.transform.SetParent(parent.transform);
         }
 
-        // The server registration goes out once per run; ResponseInit sets the flag only after a
+        // The server registration goes out once per run; InitResponse sets the flag only after a
         // reply, so a failed request is retried on the next menu load.
         if (!Mahjong.Model.Model.Values.SendInit)
         {
-            WebManager.instance.Init(ResponseInit);
+            WebManager.instance.Init(InitResponse);
         }
 
         TextManager.GetInstance();
     }
 
-    private void ResponseInit(ResponseInit obj)
+    private void InitResponse(ResponseInit response)
     {
         // A name already chosen by the player is kept; the server's username fills it only when
         // empty.
         if (Mahjong.Settings.Social.FirstName.Length == 0)
         {
-            Mahjong.Settings.Social.FirstName = obj.username;
+            Mahjong.Settings.Social.FirstName = response.username;
         }
 
         Mahjong.Model.Model.Values.SendInit = true;
@@ -89,7 +89,7 @@ public class LobbyController : MonoBehaviour
         }
     }
 
-    class GameLobbyBase : ILobbyState
+    class LobbyStateBase : ILobbyState
     {
         protected LobbyController controller;
 
@@ -119,7 +119,7 @@ public class LobbyController : MonoBehaviour
         public virtual void ButtonClick(string message) { }
     }
 
-    class Init : GameLobbyBase
+    class Init : LobbyStateBase
     {
         public const string Name = "Init";
 
@@ -145,7 +145,7 @@ public class LobbyController : MonoBehaviour
         }
     }
     
-    class LobbyReady : GameLobbyBase
+    class LobbyReady : LobbyStateBase
     {
         public const string Name = "Ready";
 
@@ -188,8 +188,8 @@ public class LobbyController : MonoBehaviour
 
         private void GotoScene(string nameScene)
         {
-            ViewManager.SetFore(0.5f, 1, null);
-            ViewManager.SwitchScene(nameScene, 0.5f);
+            ViewManager.SetFore(Mahjong.Settings.View.TimeBlackoutSceneSwitching, 1, null);
+            ViewManager.SwitchScene(nameScene, Mahjong.Settings.View.TimeBlackoutSceneSwitching);
         }
     }
 

@@ -51,9 +51,9 @@ public class OnlineController : MonoBehaviour
     void Awake()
     {
         states = new Dictionary<string, IOnlineState>();
-        states.Add("Ready",   new Ready(this));
-        states.Add("Play",    new Play(this));
-        states.Add("NoMoney", new NoMoney(this));
+        states.Add(Ready.Name,   new Ready(this));
+        states.Add(Play.Name,    new Play(this));
+        states.Add(NoMoney.Name, new NoMoney(this));
 
         // The new manager is parented next to assetsLoader, so assetsLoader must be assigned even
         // when a WebManager already exists.
@@ -201,8 +201,8 @@ public class OnlineController : MonoBehaviour
         
         public override void OnEscape()
         {
-            ViewManager.SetFore(0.5f, 1f);
-            ViewManager.SwitchScene("Lobby", 0.5f);
+            ViewManager.SetFore(Settings.View.TimeBlackoutSceneSwitching, 1f);
+            ViewManager.SwitchScene("Lobby", Settings.View.TimeBlackoutSceneSwitching);
         }
 
         public override void OnExit(string newState)
@@ -263,7 +263,7 @@ public class OnlineController : MonoBehaviour
                 Leaderboard.Show(response.top, response.scores, response.player);
                 PlayerInfo.Show(response.player);
                 PlayerAround = response;
-                ChangeState("Ready");
+                ChangeState(Ready.Name);
             }
             else if (response.error == "invalid uuid"){
                 Pause(0.4f, SendInit);
@@ -295,9 +295,9 @@ public class OnlineController : MonoBehaviour
             if (message == "play"){
                 // Equal coins are enough: with 25 coins and a bet of 25, the player goes to Play.
                 if(Mahjong.Model.Model.Values.Coins < Settings.Values.OnlineBet)
-                    ChangeState("NoMoney");
+                    ChangeState(NoMoney.Name);
                 else
-                    ChangeState("Play");
+                    ChangeState(Play.Name);
             }
             else if (message == "escape")
                 OnEscape();
@@ -305,8 +305,8 @@ public class OnlineController : MonoBehaviour
 
         public override void OnEscape()
         {
-            ViewManager.SetFore(0.5f, 1f);
-            controller.viewManager.SwitchScene("Lobby", 0.5f);
+            ViewManager.SetFore(Settings.View.TimeBlackoutSceneSwitching, 1f);
+            controller.viewManager.SwitchScene("Lobby", Settings.View.TimeBlackoutSceneSwitching);
         }
 
         public override void OnExit(string newState)
@@ -338,7 +338,7 @@ public class OnlineController : MonoBehaviour
 
         private void Message_OnClick()
         {
-            ChangeState("Ready");
+            ChangeState(Ready.Name);
         }
 
         public override void OnEscape()
@@ -385,7 +385,7 @@ public class OnlineController : MonoBehaviour
         {
             Photon.SendDisconnect();
             Message.Hide();
-            ChangeState("Ready");
+            ChangeState(Ready.Name);
         }
 
         private void Photon_OnConnectStateChange(PhotonStateConnect stateConnect, PhotonStateWork stateWork)
@@ -521,8 +521,8 @@ public class OnlineController : MonoBehaviour
             Photon.OnConnectStateChange -= Photon_OnConnectStateChange;
             Photon.OnResponse           -= OnResponsePhoton;
 
-            ViewManager.SetFore(0.5f, 1f);
-            ViewManager.SwitchScene("Game", 0.5f);
+            ViewManager.SetFore(Settings.View.TimeBlackoutSceneSwitching, 1f);
+            ViewManager.SwitchScene("Game", Settings.View.TimeBlackoutSceneSwitching);
         }
     }
 

@@ -24,11 +24,11 @@ public class OnlineLeaderboardItem : MonoBehaviour
 		set
 		{
 			isPlayer = value;
-			Color tryColor = (value) ? Color.yellow : Color.white;
-			textRank.color = tryColor;
-			textName.color = tryColor;
-			textScore.color = tryColor;
-			textCount.color = tryColor;
+			Color textColor = (value) ? Color.yellow : Color.white;
+			textRank.color = textColor;
+			textName.color = textColor;
+			textScore.color = textColor;
+			textCount.color = textColor;
 		}
 	}
 

@@ -199,11 +199,11 @@ public class PhotonController : MonoBehaviour {
     }
 
     private void SendUnansweredCommand() {
-        int count = 0;
+        int delayFrames = 0;
         foreach (var item in commandStack) {
             if (!item.isResponse) {
-                Pause(count, () => { Send(item.command); });
-                count += 2;
+                Pause(delayFrames, () => { Send(item.command); });
+                delayFrames += 2;
             }
         }
     }
@@ -223,13 +223,13 @@ public class PhotonController : MonoBehaviour {
         private List<Data> list;
         private int indexLastUnanswered;
 
-        public bool IsUnanswered {
+        public bool IsAnswered {
             get { return indexLastUnanswered < list.Count && list[indexLastUnanswered].isResponse; }
         }
 
         public string LastUnanswered {
             get {
-                while (IsUnanswered) indexLastUnanswered++;
+                while (IsAnswered) indexLastUnanswered++;
                 if (indexLastUnanswered < list.Count && !list[indexLastUnanswered].isResponse) {
                     return list[indexLastUnanswered].command;
                 }
@@ -249,7 +249,7 @@ public class PhotonController : MonoBehaviour {
         public void Add(int index, string command) {
             if (list.Count > 300) {
                 // Answered commands are never sent again, so they make room for new ones.
-                while (IsUnanswered) indexLastUnanswered++;
+                while (IsAnswered) indexLastUnanswered++;
                 list.RemoveRange(0, indexLastUnanswered);
                 indexLastUnanswered = 0;
             }
@@ -261,7 +261,7 @@ public class PhotonController : MonoBehaviour {
         }
 
         public void Check(int index) {
-            while (IsUnanswered) indexLastUnanswered++;
+            while (IsAnswered) indexLastUnanswered++;
             for (int i = indexLastUnanswered; i < list.Count; ++i) {
                 if (!list[i].isResponse && list[i].index == index) {
                     list[i].isResponse = true;

@@ -10,8 +10,6 @@ public class ResponseSync {
     }
 
     public static ResponseSync Deserialize(Dictionary<string, object> dict) {
-        ResponseSync response = new ResponseSync();
-
-        return Last = response;
+        return Last = new ResponseSync();
     }
 }

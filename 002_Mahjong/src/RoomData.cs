@@ -27,18 +27,18 @@ public class RoomData
     /// </summary>
     public RoomData(string data) : this()
     {
-        var d = data.Split(':');
-        id = d[0];
-        name = d[1];
-        roomSize = Int32.Parse(d[2]);
-        bet = Int32.Parse(d[3]);
-        game = Int32.Parse(d[4]);
-        limit = Int32.Parse(d[5]);
-        roomFilled = Int32.Parse(d[6]);
+        var fields = data.Split(':');
+        id = fields[0];
+        name = fields[1];
+        roomSize = Int32.Parse(fields[2]);
+        bet = Int32.Parse(fields[3]);
+        game = Int32.Parse(fields[4]);
+        limit = Int32.Parse(fields[5]);
+        roomFilled = Int32.Parse(fields[6]);
         // The address has a colon in it, so the split cuts it in two; fields 7 and 8 are joined
         // back.
-        address = d[7] + ':' + d[8];
-        nameServer = d[9];
+        address = fields[7] + ':' + fields[8];
+        nameServer = fields[9];
     }
 
     public string Id { get { return id; } }

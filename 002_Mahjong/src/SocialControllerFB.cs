@@ -74,8 +74,8 @@ public class SocialControllerFB : ViewManager
     /// </summary>
     void ClickEscape()
     {
-        SwitchScene("Lobby", 0.5f);
-        SetFore(0.5f, 1);
+        SwitchScene("Lobby", Mahjong.Settings.View.TimeBlackoutSceneSwitching);
+        SetFore(Mahjong.Settings.View.TimeBlackoutSceneSwitching, 1);
     }
 
     public event Action<object> OnProfileResult;
@@ -279,12 +279,12 @@ public class SocialControllerFB : ViewManager
 
                 if (!string.IsNullOrEmpty(result.TargetUrl) && result.TargetUrl.IndexOf(tag) > -1)
                 {
-                    var id = result.TargetUrl.IndexOf(tag) + tag.Length;
-                    int length = result.TargetUrl.Length - id;
-                    Debug.Log(result.TargetUrl.Substring(id, length));
+                    var start = result.TargetUrl.IndexOf(tag) + tag.Length;
+                    int length = result.TargetUrl.Length - start;
+                    Debug.Log(result.TargetUrl.Substring(start, length));
                     // The handler is invoked without a null check, so a subscriber must exist
                     // before a matching link arrives.
-                    OnDeepLinkResult(new object[] { result.TargetUrl.Substring(id, length) });
+                    OnDeepLinkResult(new object[] { result.TargetUrl.Substring(start, length) });
                 }
             }
         });

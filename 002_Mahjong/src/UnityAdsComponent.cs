@@ -29,9 +29,9 @@ public class UnityAdsComponent : MonoBehaviour, IAdComponent
 
 		// Handlers are subscribed before Configure so its callbacks find them; Initialize must run
 		// only once or each handler doubles.
-		Ads.OnConfigurationCompleted += (List<Zone> obj) =>
+		Ads.OnConfigurationCompleted += (List<Zone> zones) =>
 		{
-			if (obj == null || obj.Count <= 0)
+			if (zones == null || zones.Count <= 0)
 			{
 				Debug.LogError("ConfigFailed");
 			}
@@ -41,10 +41,10 @@ public class UnityAdsComponent : MonoBehaviour, IAdComponent
 			}
 		};
 
-		Ads.OnRequestInterstitial += (InterstitialAd obj) =>
+		Ads.OnRequestInterstitial += (InterstitialAd ad) =>
 		{
 			// IsLoaded depends on Ad being non-null, so this makes the ad showable.
-			Ad = obj;
+			Ad = ad;
 			Debug.Log("OnRequestInterstitial. " + Ad.Id + " " + Ad.ZoneId);
 		};
 
@@ -96,12 +96,12 @@ public class UnityAdsComponent : MonoBehaviour, IAdComponent
 		Ads.Configure(app_id, appOptions, zone_id);
 	}
 	/// <summary>
-	/// Timeout is in seconds, e.g. 1 after start or close.
+	/// Delay is in seconds, e.g. 1 after start or close.
 	/// </summary>
-	IEnumerator Load(float timeout) {
+	IEnumerator Load(float delay) {
 
-        Debug.Log("Wait for load adColony: " + timeout);
-        yield return new WaitForSeconds(timeout);
+        Debug.Log("Wait for load adColony: " + delay);
+        yield return new WaitForSeconds(delay);
 
         Load();
 	}

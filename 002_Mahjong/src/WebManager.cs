@@ -36,8 +36,8 @@ public class WebManager : MonoBehaviour {
 			if (callback != null) {
 				ResponseInit response = null;
 				if (result && request.www.text.Length > 0) {
-					var r = Json.Deserialize(request.www.text) as Dictionary<string, object>;
-					response = new ResponseInit(r);
+					var json = Json.Deserialize(request.www.text) as Dictionary<string, object>;
+					response = new ResponseInit(json);
 				}
 				callback(response);
 			}
@@ -59,8 +59,8 @@ public class WebManager : MonoBehaviour {
             if (callback != null) {
                 ResponseSync response = null;
                 if (result && request.www.text.Length > 0) {
-                    var r = Json.Deserialize(request.www.text) as Dictionary<string, object>;
-                    response = ResponseSync.Deserialize(r);
+                    var json = Json.Deserialize(request.www.text) as Dictionary<string, object>;
+                    response = ResponseSync.Deserialize(json);
                 }
                 callback(response);
             }
@@ -80,8 +80,8 @@ public class WebManager : MonoBehaviour {
         request.callback = (bool result) => {
             ResponseUnbind response = null;
             if (result && request.www.text.Length > 0) {
-                var r = Json.Deserialize(request.www.text) as Dictionary<string, object>;
-                response = new ResponseUnbind(r);
+                var json = Json.Deserialize(request.www.text) as Dictionary<string, object>;
+                response = new ResponseUnbind(json);
             }
             if (callback != null) {
                 callback(response);
@@ -107,8 +107,8 @@ public class WebManager : MonoBehaviour {
             if (callback != null) {
                 ResponseReceipt response = null;
                 if (result && request.www.text.Length > 0) {
-                    var r = Json.Deserialize(request.www.text) as Dictionary<string, object>;
-                    response = new ResponseReceipt(r);
+                    var json = Json.Deserialize(request.www.text) as Dictionary<string, object>;
+                    response = new ResponseReceipt(json);
                 }
                 callback(response);
             }
@@ -130,8 +130,8 @@ public class WebManager : MonoBehaviour {
             if (callback != null) {
                 ResponseAround response = null;
                 if (result && request.www.text.Length > 0) {
-                    var r = Json.Deserialize(request.www.text) as Dictionary<string, object>;
-                    response = new ResponseAround(r);
+                    var json = Json.Deserialize(request.www.text) as Dictionary<string, object>;
+                    response = new ResponseAround(json);
                 }
                 callback(response);
             }
@@ -148,10 +148,10 @@ public class WebManager : MonoBehaviour {
 
 	private IEnumerator WaitForRequest(Request request) {
         float time = 0;
-        float value = 0;
+        float lastProgress = 0;
         float maxTime = 3; //Максимальное время ожидания ответа
 		while (!request.www.isDone) {
-            if (request.www.progress == value) {
+            if (request.www.progress == lastProgress) {
                 if (time > maxTime) {
                     if (request.callback != null) {
                         request.callback(false);
@@ -163,7 +163,7 @@ public class WebManager : MonoBehaviour {
             } else {
                 time = 0;
             }
-            value = request.www.progress;
+            lastProgress = request.www.progress;
 			yield return null;
 		}
 
@@ -180,15 +180,15 @@ public class WebManager : MonoBehaviour {
 
 	public class Request {
 		public string url;
-		public string request;
+		public string body;
 		public WWW www;
 		public Action<bool> callback;
 
-		public Request(string url, string request) {
+		public Request(string url, string body) {
 			this.url = url;
-			this.request = request;
-            Debug.Log("REQUEST:  \t" + request + "\n\t"+ url);
-			byte[] bytes = System.Text.Encoding.ASCII.GetBytes(this.request);
+			this.body = body;
+            Debug.Log("REQUEST:  \t" + body + "\n\t"+ url);
+			byte[] bytes = System.Text.Encoding.ASCII.GetBytes(this.body);
             this.www = new WWW(this.url, bytes);
 		}
 	}

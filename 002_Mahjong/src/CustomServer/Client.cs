@@ -18,8 +18,10 @@ namespace CustomServer {
         private static class PhotonParameter {
             public const byte Code = 201;
             public const byte Args = 202;
-            public const byte PlayerNickname = 225;
+            public const byte UserId = 225;
             public const byte GameProperties = 248;
+            public const byte ActorNr = 254;
+            public const byte RoomName = 255;
         }
 
         private const string HostSocket = "203.0.113.10";
@@ -81,8 +83,7 @@ namespace CustomServer {
 
         public void OpCustom(string args) {
             List<string> arguments = GetSplitArgs(args);
-            Dictionary<byte, object> param = new Dictionary<byte, object>();
-            param = GetCustomParams(arguments);
+            Dictionary<byte, object> param = GetCustomParams(arguments);
 
             if ((short)param[PhotonParameter.Code] == 1)
             {
@@ -163,7 +164,6 @@ namespace CustomServer {
         }
 
         private void OnCustomOperation(OperationResponse operationResponse) {
-            short code = (short)operationResponse.Parameters[PhotonParameter.Code];
 			string args = GetResponseArgs(operationResponse.Parameters);
             OnDataReceived(args);
             UnityEngine.Debug.Log("OnCustomOperation " + "\n\t" + args);
@@ -201,21 +201,21 @@ namespace CustomServer {
 
         private void Authorization() {
             Dictionary<byte, object> param = new Dictionary<byte, object>();
-            param[PhotonParameter.PlayerNickname] = clientId;
+            param[PhotonParameter.UserId] = clientId;
             peer.OpCustom((byte)230 /*AUTHENTICATE*/, param, true);
         }
 
         private void CreateRoom(string roomId, Dictionary<byte, object> param) {
 			Dictionary<byte, object> create_params = new Dictionary<byte, object>();
-			create_params[(byte)GameParameter.MaxPlayer] = roomId;
+			create_params[PhotonParameter.RoomName] = roomId;
 
             System.Collections.Hashtable properties = new System.Collections.Hashtable();
             string[] args = ((string[])param[PhotonParameter.Args]);
-            string[] arg2 = new string[] { args[2], args[3], args[0] };
-            properties.Add("args", arg2);
-            properties.Add("bet", ((string[])param[PhotonParameter.Args])[3]);
+            string[] roomArgs = new string[] { args[2], args[3], args[0] };
+            properties.Add("args", roomArgs);
+            properties.Add("bet", args[3]);
             properties.Add("logicId", 9);
-            properties.Add((byte)GameParameter.MaxPlayer, Convert.ToByte(((string[])param[PhotonParameter.Args])[2]));
+            properties.Add((byte)GameParameter.MaxPlayer, Convert.ToByte(args[2]));
 
             create_params[PhotonParameter.GameProperties] = properties;
 
@@ -223,11 +223,11 @@ namespace CustomServer {
         }
 
         private void JoinRoom(string roomName, int myIndex) {
-			Dictionary<byte, object> create_params = new Dictionary<byte, object>();
-			create_params[(byte)GameParameter.MaxPlayer] = roomName;
-			create_params[(byte)GameParameter.IsVisible] = myIndex + 1;
+			Dictionary<byte, object> joinParams = new Dictionary<byte, object>();
+			joinParams[PhotonParameter.RoomName] = roomName;
+			joinParams[PhotonParameter.ActorNr] = myIndex + 1;
 
-			peer.OpCustom((byte)226 /*JOIN*/, create_params, true);
+			peer.OpCustom((byte)226 /*JOIN*/, joinParams, true);
         }
 
         private List<string> GetSplitArgs(string args) {
@@ -246,10 +246,10 @@ namespace CustomServer {
         }
 
         private string GetResponseArgs(Dictionary<byte, object> parameters) {
-            Int16 codeStr = (short)parameters[PhotonParameter.Code];
+            Int16 code = (short)parameters[PhotonParameter.Code];
             string[] valuesStr = (string[])parameters[PhotonParameter.Args];
 
-            string resultStr = String.Format("{0}|", codeStr.ToString());
+            string resultStr = String.Format("{0}|", code.ToString());
             foreach (var item in valuesStr) {
                 resultStr += String.Format("{0}|", item);
             }
